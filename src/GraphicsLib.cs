@@ -4,7 +4,6 @@ using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using daldenia.PSResourceLib.Properties;
-using daldenia.PSCommandLib;
 
 using Padding = System.Windows.Forms.Padding;
 

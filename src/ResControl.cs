@@ -42,7 +42,7 @@ namespace daldenia.PSResourceLib
             return ie;
         }
 
-        public ImageElement[] GetImages(string[] names)
+        public ImageElement[] GetImages(params string[] names)
         {
             return GetImages(names, true);
         }

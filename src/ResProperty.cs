@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using daldenia.PSResourceLib.Loader;
 using daldenia.PSResourceLib.Drawing;
-using daldenia.PSCommandLib.Drawing;
 using System.Windows.Forms;
-using daldenia.PSResourceLib.Text;
 
 namespace daldenia.PSResourceLib {
 	/// <summary>
@@ -353,7 +351,7 @@ namespace daldenia.PSResourceLib {
 		/// <param name="names">プロパティ名配列</param>
 		/// <returns>変換済みプロパティ値配列</returns>
 		/// <exception cref="ResourceException">同名のプロパティが存在しない場合の例外</exception>
-		public Brush[] GetBrushArray(string[] names) {
+		public Brush[] GetBrushArray(params string[] names) {
 			return getProps<Brush>(names);
 		}
 		/// <summary>ブラシプロパティ配列を取得</summary>

@@ -20,7 +20,7 @@ namespace daldenia.PSResourceLib.Controls
 		MenuEventResult OnMouseMove(MouseEventArgs args);
 		MenuEventResult OnMouseDown(MouseEventArgs args);
 		MenuEventResult OnMouseUp(MouseEventArgs args);
-		MenuEventResult OnPSCommand(PSCommand.PSCommands cmd);
+		MenuEventResult OnPSCommand(PSCommands cmd);
 
 		void DetectItem();
 		void OnPaint(Graphics g, Rectangle rec);

@@ -1,4 +1,3 @@
-using AddOn.Common;
 using daldenia.PSResourceLib.Drawing;
 using System;
 using System.Drawing;

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-using daldenia.PSCommandLib;
 using daldenia.PSResourceLib.Properties;
 
 namespace daldenia.PSResourceLib.Controls

@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using daldenia.PSResourceLib.Drawing;
-using daldenia.PSResourceLib.Text;
-using daldenia.PSCommandLib.Drawing;
 
 namespace daldenia.PSResourceLib.Controls {
 	internal partial class PSButtonGroup : Control {

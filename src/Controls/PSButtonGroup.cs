@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 using daldenia.PSResourceLib.Drawing;
-using daldenia.PSCommandLib.Drawing;
-using daldenia.PSResourceLib.Text;
 
 namespace daldenia.PSResourceLib.Controls {
 	internal partial class PSButtonGroup : Control {

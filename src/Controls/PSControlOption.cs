@@ -8,6 +8,7 @@ namespace daldenia.PSResourceLib.Controls
 	[Flags]
 	public enum PSControlOption
 	{
+		None = 0,
 		/// <summary>
 		/// 画像の読み込みやサイズ拡大などの描画も凍結する
 		/// </summary>

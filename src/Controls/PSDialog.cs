@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Windows.Forms;
 
-using daldenia.PSCooperation;
 using daldenia.PSResourceLib.Controls.Design;
 using daldenia.PSResourceLib.Drawing;
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using daldenia.PSResourceLib.Drawing;
-using daldenia.PSResourceLib.Controls.ImeControl;
 
 namespace daldenia.PSResourceLib.Controls
 {
@@ -99,6 +98,11 @@ namespace daldenia.PSResourceLib.Controls
                 // Before Freeze this follows the live bounds; afterwards it is the rectangle
                 // captured at freeze time.
                 return (Freezed == false) ? this.Bounds : freezeLayout_.BaseBounds; 
+            }
+            set
+            {
+                if (Freezed) freezeLayout_.BaseBounds = value;
+                else Bounds = value;
             }
         }
 

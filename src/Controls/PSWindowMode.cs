@@ -6,6 +6,7 @@ namespace daldenia.PSResourceLib.Controls
 	public enum PSWindowMode
 	{
 		Unknown,
+		None = Unknown,
 		Normal,
 		Maximized,
 		Minimize,

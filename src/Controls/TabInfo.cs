@@ -6,6 +6,9 @@ using System.Drawing.Drawing2D;
 
 namespace daldenia.PSResourceLib.Controls
 {
+	/// <summary>
+	/// タブの情報を表すクラス。
+	/// </summary>
 	[StructLayout(LayoutKind.Auto)]
 	public struct TabInfo
 	{
@@ -17,6 +20,9 @@ namespace daldenia.PSResourceLib.Controls
 
 
 
+		/// <summary>
+		/// タブのテキスト。
+		/// </summary>
 		public string Text;
 		public object Tag;
 	}

@@ -563,9 +563,9 @@ namespace daldenia.PSResourceLib
             List<PSButton> btns = new List<PSButton>();
             for (int i = 0; i < buttons.Length; i++)
             {
-                // Custom buttons get DialogResult values from their index: 0 is None, 1 is OK, 2
-                // is Cancel, so the caller tells the clicked button apart by that numeric value.
-                btns.Add(createButton((DialogResult)i, buttons[i]));
+                // Custom buttons get DialogResult values from their position: 1 is OK, 2 is Cancel,
+                // 3 is Abort, so the caller tells the clicked button apart by that numeric value.
+                btns.Add(createButton((DialogResult)(i + 1), buttons[i]));
             }
             return btns.ToArray();
         }

@@ -127,4 +127,20 @@ namespace daldenia.PSResourceLib
             return new Padding((int)(p.Left * rate), (int)(p.Top * rate), (int)(p.Right * rate), (int)(p.Bottom * rate));
         }
     }
+
+    public static class RectangleExtensions
+    {
+        /// <summary>
+        /// Scales X, Y, Width and Height, each truncated toward zero like PaddingExtensions.Multiply.
+        /// </summary>
+        public static Rectangle Multiply(this Rectangle r, float rate)
+        {
+            return new Rectangle((int)(r.X * rate), (int)(r.Y * rate), (int)(r.Width * rate), (int)(r.Height * rate));
+        }
+
+        public static Rectangle AddMargin(this Rectangle r, Padding margin)
+        {
+            return GraphicsLib.AddMargin(r, margin);
+        }
+    }
 }

@@ -37,7 +37,7 @@ namespace daldenia.PSResourceLib.Controls {
         [DefaultValue( false )]
         public bool OpaqueImage {
             get { return OpaqueFullImage; }
-            set { SetControlOption( PSControlOption.NoBackground, value ); }
+            set { SetControlOption( PSControlOption.OpaqueFullImage, value ); }
         }
         [DefaultValue( false )]
         public bool NoResize {
@@ -73,9 +73,9 @@ namespace daldenia.PSResourceLib.Controls {
                 for ( int i = 0; i < 5; ++i ) {
                     nrmImgs_[i] = new ImageElement();
                     chkImgs_[i] = new ImageElement();
-                    // Slot 3 (pressed) reuses slot 0 here and does not advance the rectangles, so
+                    // Slot 2 (focus) reuses slot 0 here and does not advance the rectangles, so
                     // only four cells are taken from the sheet.
-                    if ( !selectable && i == 3 ) {
+                    if ( !selectable && i == 2 ) {
                         nrmImgs_[i] = nrmImgs_[0];
                         chkImgs_[i] = chkImgs_[0];
                     } else {
@@ -83,8 +83,8 @@ namespace daldenia.PSResourceLib.Controls {
                         nrmImgs_[i].Rect = rec;
                         chkImgs_[i].Image = img.Image;
                         chkImgs_[i].Rect = recc;
-                        rec.X += rec.Width;
-                        recc.X += recc.Width;
+                        rec.Y += rec.Height;
+                        recc.Y += recc.Height;
                     }
                 }
 

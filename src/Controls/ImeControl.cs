@@ -11,7 +11,8 @@ namespace daldenia.PSResourceLib.Controls {
 		const int IMC_OPENSTATUSWINDOW = 34;
 		public static void ShowImeWindow( IntPtr wnd, bool open ) {
 			// Messages go to the default IME window of the given window; with none, nothing is
-			// sent.
+			// sent. Without imm32 (not Windows) there is none.
+			if (!WinAPI.IsWindows) return;
 			IntPtr Imw = ImmGetDefaultIMEWnd(wnd);
 			if (Imw != IntPtr.Zero) SendMessage(Imw, WM_IME_CONTROL, open ? IMC_OPENSTATUSWINDOW : IMC_CLOSESTATUSWINDOW, 0);
 		}

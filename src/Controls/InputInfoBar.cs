@@ -398,7 +398,7 @@ namespace daldenia.PSResourceLib.Controls
 					areaSizeByAlign[ii] = 0;
 				else
 					areaSizeByAlign[ii] = infoSizeByAlign[ii] * partsCntByAlign[ii]
-						+ (keyInterval_ * partsCntByAlign[ii] - 1);
+						+ keyInterval_ * (partsCntByAlign[ii] - 1);
 			}
 
 			int baseHeight = infoData_[0].Image[0].Rect.Height;

@@ -59,11 +59,12 @@ namespace daldenia.PSResourceLib.Controls
 			{
 				switch (m.Msg) {
 				// The panel never paints; validating its area stops repeated WM_PAINT and leaves
-				// drawing to the child views.
+				// drawing to the child views. Where nothing is validated (no user32) the default
+				// procedure ends the paint.
 				case WinAPI.WM_PAINT:
 					WinAPI.RECT rc = WinAPI.RECT.FromRectangle(this.ClientRectangle);
-					WinAPI.ValidateRect(this.Handle, ref rc);
-					return;
+					if (WinAPI.ValidateRect(this.Handle, ref rc)) return;
+					break;
 				case WinAPI.WM_ERASEBKGND:
 					return;
 				}
@@ -370,10 +371,11 @@ namespace daldenia.PSResourceLib.Controls
 					break;
 				case WinAPI.WM_PAINT:
 					// Painting is skipped: the area is validated without drawing so WM_PAINT does
-					// not repeat and the views draw themselves.
+					// not repeat and the views draw themselves. Where nothing is validated (no
+					// user32) the default procedure ends the paint.
 					WinAPI.RECT rc = WinAPI.RECT.FromRectangle(this.ClientRectangle);
-					WinAPI.ValidateRect(this.Handle, ref rc);
-					return;
+					if (WinAPI.ValidateRect(this.Handle, ref rc)) return;
+					break;
 				case WinAPI.WM_ERASEBKGND:
 					return;
 				case WinAPI.WM_POWERBROADCAST:
@@ -452,7 +454,7 @@ namespace daldenia.PSResourceLib.Controls
 								// Restore normal mode from minimize, that's acceptable to set bounds directly
 								this.Bounds = nrmWndRec_;
 							}
-						} else if (WindowState == FormWindowState.Maximized) {
+						} else if (wndMode_ == PSWindowMode.Maximized) {
 							// Fixed normal size from maximized mode
 							FormBorderStyle = FormBorderStyle.Sizable;
 							// Toggling ShowIcon after turning the border back on makes the caption

@@ -621,9 +621,10 @@ namespace daldenia.PSResourceLib.Controls {
 		}
 
 		protected override void WndProc(ref Message m) {
-			if (!PSDebug.IsDesignMode && ParentPainting && m.Msg == (int)Msgs.WM_PAINT) {
+			if (!PSDebug.IsDesignMode && ParentPainting && m.Msg == WinAPI.WM_PAINT) {
 				var r = WinAPI.RECT.FromRectangle(ClientRectangle);
-				WinAPI.ValidateRect(Handle, ref r);
+				// Where nothing is validated (no user32) the default procedure ends the paint.
+				if (!WinAPI.ValidateRect(Handle, ref r)) base.WndProc(ref m);
 			} else {
 				base.WndProc(ref m);
 			}

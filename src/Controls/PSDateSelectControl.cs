@@ -731,16 +731,16 @@ namespace daldenia.PSResourceLib.Controls
 			if (editMode_)
 			{
 				Point p = ToFreezedPoint (e.Location);
-				// A press that ends over the opposite button leaves that button highlighted;
-				// otherwise the highlight is cleared.
+				// A press that ends over its own button leaves that button highlighted; otherwise
+				// the highlight is cleared.
 				if (buttonState_ == ButtonState.DownPress) 
 				{
-					buttonState_ = upRec_.Contains (p) ? ButtonState.UpHilite : ButtonState.None;
+					buttonState_ = downRec_.Contains (p) ? ButtonState.DownHilite : ButtonState.None;
 					Refresh();
 				}
 				if (buttonState_ == ButtonState.UpPress)
 				{
-					buttonState_ = downRec_.Contains (p) ? ButtonState.DownHilite : ButtonState.None;
+					buttonState_ = upRec_.Contains (p) ? ButtonState.UpHilite : ButtonState.None;
 					Refresh();
 				}
 			}

@@ -14,13 +14,12 @@ namespace daldenia.PSResourceLib.Controls {
 			SetControlOption(PSControlOption.NeedHilite, true);
 
 			// The in-place editor is a borderless child kept hidden until edit mode; its text is
-			// copied into Text on every change.
+			// copied into Text when the edit is committed.
 			editBox = new TextBox();
 			editBox.BorderStyle = BorderStyle.None;
 			editBox.Visible = false;
 			editBox.Leave += new EventHandler(editBox_Leave);
 			editBox.KeyDown += new KeyEventHandler(editBox_KeyDown);
-			editBox.TextChanged += new EventHandler(editBox_TextChanged);
 			editBox.MouseCaptureChanged += new EventHandler(editBox_MouseCaptureChanged);
 			editBox.ImeMode = ImeMode.Off;
 			this.Controls.Add(editBox);
@@ -118,9 +117,6 @@ namespace daldenia.PSResourceLib.Controls {
 					leaveEditMode(false);
 					break;
 			}
-		}
-		private void editBox_TextChanged(object sender, EventArgs e) {
-			Text = editBox.Text;
 		}
 
 		private void editBox_MouseCaptureChanged(object sender, EventArgs e) {

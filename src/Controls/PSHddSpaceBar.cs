@@ -120,11 +120,9 @@ namespace daldenia.PSResourceLib.Controls
         {
           try
           {
-            // Only the first character of each entry is used for the existence check, as a drive
-            // letter.
-            if (Directory.Exists(d[0] + @":\"))
+            var info = new DriveInfo(d);
+            if (info.IsReady)
             {
-              var info = new DriveInfo(d);
               allSize += info.TotalSize;
               // SafeFreeSpace is held back from each drive's free space, floored at zero.
               allFree += Math.Max(0, info.TotalFreeSpace - SafeFreeSpace);

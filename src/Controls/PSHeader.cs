@@ -174,9 +174,9 @@ namespace daldenia.PSResourceLib.Controls
 					return;
 				}
 				else {
-					// While disabled the column paints as normal, never as pressed.
+					// While disabled the column paints as disabled, never as pressed.
 					if ( !owner_.Enabled )
-						stateIdx = 0;
+						stateIdx = 2;
 					else if ( paintData.Pressed )
 						stateIdx = 1;
 					else

@@ -48,7 +48,7 @@ namespace daldenia.PSResourceLib.Controls
         public bool OpaqueImage
         {
             get { return this.OpaqueFullImage; }
-            set { this.SetControlOption(PSControlOption.NoBackground, value); }
+            set { this.SetControlOption(PSControlOption.OpaqueFullImage, value); }
         }
 
         /// <summary>

@@ -402,7 +402,7 @@ namespace daldenia.PSResourceLib.Controls
             }
             set
             {
-                if (value < -1 && items_.Count <= value)
+                if (value < -1 || items_.Count <= value)
                 {
                     throw new ArgumentException();
                 }

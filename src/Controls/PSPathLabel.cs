@@ -154,7 +154,7 @@ namespace daldenia.PSResourceLib.Controls
                     Rectangle srec;
                     // The separator is centred inside the levelInterval_ gap. For example, an
                     // interval of 20 and an image width of 8 place it 6 pixels into the gap.
-                    srec = pr = new Rectangle(pr.X + (levelInterval_ - levelSeparator_.Rect.Width) / 2,
+                    srec = new Rectangle(pr.X + (levelInterval_ - levelSeparator_.Rect.Width) / 2,
                                      pr.Y + (pr.Height - levelSeparator_.Rect.Height) / 2,
                                      levelSeparator_.Rect.Width, levelSeparator_.Rect.Height);
 

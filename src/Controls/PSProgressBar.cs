@@ -94,9 +94,7 @@ namespace daldenia.PSResourceLib.Controls
       }
       set
       {
-        // This checks the stored step, not the incoming value, so a value below 1 is still
-        // accepted.
-        if (step_ < 1)
+        if (value < 1)
         {
           throw new ArgumentException();
         }

@@ -461,7 +461,7 @@ namespace daldenia.PSResourceLib.Controls
       {
         // The value area is the control bounds minus the button margins and then the inner margin,
         // matching OnPaintFullImage.
-        var rec = GraphicsLib.AddMargin(BaseBounds, boxMargin_);
+        var rec = GraphicsLib.AddMargin(BaseClientRectangle, boxMargin_);
         rec = GraphicsLib.AddMargin(rec, innerMargin_);
         if (rec.Contains(p))
         {

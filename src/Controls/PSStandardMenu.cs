@@ -632,6 +632,14 @@ namespace daldenia.PSResourceLib.Controls
         }
 
         /// <summary>
+        /// The selected item; valid after a DetectItem result
+        /// </summary>
+        internal PSMenuItem SelectedItem
+        {
+            get { return items_[selectIdx_].RawItem; }
+        }
+
+        /// <summary>
         /// メニュー要素の実行処理
         /// </summary>
         public void DetectItem()

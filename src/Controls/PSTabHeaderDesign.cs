@@ -180,7 +180,7 @@ namespace daldenia.PSResourceLib.Controls
 			tabRect.Width = selTabRec.Left;
 			GraphicsLib.DrawImage(g, tabRect, underline_);
 			tabRect.X = selTabRec.Right;
-			tabRect.Width = rec.Right;
+			tabRect.Width = rec.Right - selTabRec.Right;
 			GraphicsLib.DrawImage(g, tabRect, underline_);
 		}
 
@@ -191,7 +191,7 @@ namespace daldenia.PSResourceLib.Controls
 			Rectangle tabRect;
 
 			tabRect = new Rectangle();
-			tabRect.X = leftOffset_ + tab.Width * idx + tabInterval_ * (idx - 1);
+			tabRect.X = leftOffset_ + tab.Width * idx + tabInterval_ * idx;
 			tabRect.Y = this.BaseBounds.Height - tab.Height;
 			tabRect.Width = tab.Width;
 			tabRect.Height = tab.Height;

@@ -112,7 +112,7 @@ namespace daldenia.PSResourceLib.Controls
         /// </summary>
         public void Freeze(float sizeRatio)
         {
-            freezeLayout_.SizeRatio = DesignTimeLayoutRatio;
+            freezeLayout_.SizeRatio = sizeRatio;
             freezeLayout_.BaseBounds = this.ClientRectangle;
             freezeLayout_.ResetFreezedObjects();
 

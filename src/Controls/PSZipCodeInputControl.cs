@@ -258,10 +258,10 @@ namespace daldenia.PSResourceLib.Controls
 					return;
 				}
 
-				switch(edit) {
+				switch(editMode_ ? edit : EditElement.None) {
 				case EditElement.UpButton:
-					// The arrow buttons act on mouse down, and they are laid out only while
-					// editing.
+					// The arrow buttons act on mouse down, and only while editing: their
+					// rectangles stay where they were last laid out.
 					addValue(+1);
 					buttonState_ = ButtonState.UpPress;
 					this.Refresh();

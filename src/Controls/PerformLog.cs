@@ -44,8 +44,7 @@ namespace daldenia.PSResourceLib.Controls
 		/// </summary>
 		~PerformLogEnabler()
 		{
-			// EndLog does nothing once outStrm_ is null, but only when called a second time in
-			// Debug builds.
+			// EndLog does nothing once outStrm_ is null, so after Dispose this call is harmless.
 			PerformLog.EndLog();
 		}
 	}
@@ -171,6 +170,7 @@ namespace daldenia.PSResourceLib.Controls
 				// タイマー精度を元に戻す
 				PerformanceAPI.timeEndPeriod( 1 );
 				outStrm_.Close();
+				outStrm_ = null;
 			}
 		}
 

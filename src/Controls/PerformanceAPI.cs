@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 
 namespace daldenia.PSResourceLib.Controls
@@ -11,17 +12,32 @@ namespace daldenia.PSResourceLib.Controls
 		/// 微小時間Sleep時の処理時間を変更する
 		/// </summary>
 		/// <param name="period">解像度</param>
-		[DllImport("winmm.dll")]
-		internal static extern int timeBeginPeriod(uint period);
+		internal static int timeBeginPeriod(uint period)
+		{
+			return WinAPI.IsWindows ? beginPeriod(period) : 0;
+		}
 		/// <summary>
 		/// Each timeBeginPeriod call must be matched by timeEndPeriod with the same period value.
 		/// </summary>
-		[DllImport("winmm.dll")]
-		internal static extern int timeEndPeriod(uint period);
+		internal static int timeEndPeriod(uint period)
+		{
+			return WinAPI.IsWindows ? endPeriod(period) : 0;
+		}
 		/// <summary>
 		/// 現在のシステムクロックを取得する（ポーリングによる精度）
+		/// Without winmm (not Windows) the periods are left alone and the time is
+		/// Environment.TickCount, also milliseconds since system start.
 		/// </summary>
-		[DllImport("winmm.dll")]
-		internal static extern uint timeGetTime();
+		internal static uint timeGetTime()
+		{
+			return WinAPI.IsWindows ? getTime() : (uint)Environment.TickCount;
+		}
+
+		[DllImport("winmm.dll", EntryPoint = "timeBeginPeriod")]
+		static extern int beginPeriod(uint period);
+		[DllImport("winmm.dll", EntryPoint = "timeEndPeriod")]
+		static extern int endPeriod(uint period);
+		[DllImport("winmm.dll", EntryPoint = "timeGetTime")]
+		static extern uint getTime();
 	}
 }

@@ -40,6 +40,7 @@ namespace daldenia.PSResourceLib.Loader
             new AttrData("face", false),
             new AttrData("bold", false),
             new AttrData("italic", false),
+            new AttrData("pixel", false),
         };
         static readonly AttrData[] ctrlPenPropAttr = {
             new AttrData("id", true),
@@ -111,7 +112,7 @@ namespace daldenia.PSResourceLib.Loader
 
             foreach (XmlNode nn in n.SelectNodes("./image"))
             {
-                KeyValuePair<string, ImageElement>[] imgs =
+                Dictionary<string, ImageElement> imgs =
                     ImageElementXmlLoader.LoadImages(resLoader, nn);
                 foreach (KeyValuePair<string, ImageElement> kv in imgs)
                     addImage(kv.Key, kv.Value);
@@ -140,7 +141,7 @@ namespace daldenia.PSResourceLib.Loader
                             if ((img = target_.TryGetImage(imgID)) == null)
                                 img = res_.GetImage(imgID);
                         }
-                        addImage(id, img);
+                        addImage(id.Trim(), img);
                     }
 	            }
             }

@@ -39,7 +39,7 @@ namespace daldenia.PSResourceLib.Loader
 			{
 				name += ".xml";
 			}
-			loadedDocuments_.Add(Path.Combine(diskLoader_.RootDirectory, name));
+			loadedDocuments_.Add(name);
 			return doc;
 		}
 
@@ -66,9 +66,9 @@ namespace daldenia.PSResourceLib.Loader
 				}
 				foreach (string path_ in loadedDocuments_)
 				{
-					using (StreamReader r = new StreamReader(path_))
+					using (StreamReader r = new StreamReader(Path.Combine(diskLoader_.RootDirectory, path_)))
 					{
-						string name_ = Path.GetFileName(path_);
+						string name_ = path_.Replace('\\', '_');
 						rw.AddResource(name_, r.ReadToEnd());
 					}
 				}

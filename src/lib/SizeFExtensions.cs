@@ -16,13 +16,13 @@ namespace daldenia.PSResourceLib.lib
     }
 
     /// <summary>
-    /// Width is rounded to nearest but Height is still rounded up; e.g. (10.4, 3.2) gives (10, 4).
+    /// Rounds both sides to nearest; e.g. (10.4, 3.2) gives (10, 3).
     /// </summary>
     public static Size Round(this SizeF sz)
     {
       return new Size(
         (int)Math.Round(sz.Width),
-        (int)Math.Ceiling(sz.Height));
+        (int)Math.Round(sz.Height));
     }
   }
 }

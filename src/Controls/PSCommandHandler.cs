@@ -1,0 +1,7 @@
+namespace daldenia.PSResourceLib.Controls
+{
+	/// <summary>
+	/// Receives a command from CommandParser; returns whether it was handled.
+	/// </summary>
+	public delegate bool PSCommandHandler(PSCommands cmd);
+}

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using daldenia.PSResourceLib.Controls;
+using daldenia.PSResourceLib.Drawing;
 
 namespace daldenia.PSResourceLib.Example
 {
@@ -69,7 +70,7 @@ namespace daldenia.PSResourceLib.Example
 			var list = new PSListBox { Bounds = new Rectangle(380, 70, 330, 250), Header = new PSHeader { Height = 30, Column = new[] { new ColumnData { Text = "PSListBox", Size = 330 } } } };
 			for (int i = 1; i <= 20; i++)
 			{
-				list.Items.Add("Item " + i);
+				list.Items.Add(new PSListBox.ColumnItem(new object[] { "Item " + i }));
 			}
 			var combo = new PSComboBox { Bounds = new Rectangle(20, 220, 200, 32) };
 			combo.Items.Add("PSComboBox");
@@ -105,7 +106,7 @@ namespace daldenia.PSResourceLib.Example
 				list,
 				new PSVScrollBar { Maximum = 100, Bounds = new Rectangle(715, 70, 20, 250) },
 				new PSHScrollBar { Maximum = 100, Bounds = new Rectangle(380, 330, 330, 20) },
-				new PSPictureBox { Image = PSResource.Instance.GetControl("Wallpaper").GetImage("wallpaper").Image, Bounds = new Rectangle(740, 70, 200, 100) },
+				new PSPictureBox { Image = PSResource.Instance.GetControl("Dialog").GetImage("bkgnd").Image, Bounds = new Rectangle(740, 70, 200, 100) },
 				panel,
 				mapped,
 				info,
@@ -123,7 +124,20 @@ namespace daldenia.PSResourceLib.Example
 			Bounds = new Rectangle(0, 0, 960, 540);
 			ViewBackgroundPainter = this;
 			Controls.AddRange(controls);
+			setFont(Controls, new PSFont(SpecialFontType.ResourceDefault, 12, FontStyle.Regular, GraphicsUnit.Pixel));
 			FreezeBounds();
+		}
+
+		private static void setFont(Control.ControlCollection controls, PSFont font)
+		{
+			foreach (Control c in controls)
+			{
+				if (c is PSControl)
+				{
+					((PSControl)c).Font = font;
+				}
+				setFont(c.Controls, font);
+			}
 		}
 
 		void IViewBackgroundPainter.Paint(Graphics g, Rectangle rec)
@@ -138,7 +152,7 @@ namespace daldenia.PSResourceLib.Example
 		{
 			Text = "PSDialog";
 			ClientSize = new Size(600, 300);
-			var ok = new PSButton { Text = "Close", Bounds = new Rectangle(230, 200, 140, 40) };
+			var ok = new PSButton { Text = "Close", Font = new PSFont(SpecialFontType.ResourceDefault, 16, FontStyle.Regular, GraphicsUnit.Pixel), Bounds = new Rectangle(230, 200, 140, 40) };
 			ok.Click += (s, e) => Close();
 			Controls.Add(ok);
 		}

@@ -30,6 +30,14 @@ namespace daldenia.PSResourceLib.Controls
             this.Bounds = new Rectangle(0, 0, 0, 0);
         }
 
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            // Under Mono without a window manager a minimized window stays active and takes the
+            // keys from the main form, so this window is hidden once shown.
+            Hide();
+        }
+
         private void BootstrapWindow_Load(object sender, EventArgs e)
         {
             mainForm_.Disposed += (obj, args) =>

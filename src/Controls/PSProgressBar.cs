@@ -94,7 +94,7 @@ namespace daldenia.PSResourceLib.Controls
       }
       set
       {
-        if (value < 1)
+        if (step_ < 1)
         {
           throw new ArgumentException();
         }

@@ -94,7 +94,7 @@ namespace daldenia.PSResourceLib.Controls
       }
       set
       {
-        if (step_ < 1)
+        if (value < 1)
         {
           throw new ArgumentException();
         }

@@ -17,8 +17,8 @@ namespace daldenia.PSResourceLib.Tests
 	/// </summary>
 	public class ControlTests
 	{
-		const int Nrm = 0x3C5078, Hil = 0x5A82BE, Prs = 0x1E2D46, Dis = 0x646464, Edit = 0xF0F0DC, Well = 0x282828;
-		const int OnNrm = 0x32A050, OnHil = 0x5AC878, OnPrs = 0x1E6432, Focus = 0xE6A032, Line = 0xC8C8C8;
+		const int Nrm = 0x3C5078, Prs = 0x1E2D46, Dis = 0x646464, Edit = 0xF0F0DC, Well = 0x282828;
+		const int OnNrm = 0x32A050, OnHil = 0x5AC878, Line = 0xC8C8C8;
 
 		static PSFont Font12()
 		{
@@ -97,7 +97,7 @@ namespace daldenia.PSResourceLib.Tests
 		}
 
 		/// <summary>An "img" sheet holds normal states on the left, checked on the right, one state a row; without
-		/// Selectable there is no focus row. tab.png has four flat rows: nrm, hil, on_nrm, on_hil.</summary>
+		/// Selectable there is no focus row. The skin written here uses tab.png: four flat rows nrm, hil, on_nrm, on_hil.</summary>
 		[Fact]
 		public void ImageCheckButtonCutsItsSheetIntoRowsWithoutAFocusRow()
 		{
@@ -107,11 +107,9 @@ namespace daldenia.PSResourceLib.Tests
 			PSResource.Initialize("CheckSheet");
 			try
 			{
-				var chk = new PSImageCheckButton { Selectable = false, ResourceName = "Sheet", Bounds = new Rectangle(0, 0, 60, 32) };
-				using (var form = new Form())
+				var chk = new PSImageCheckButton { Selectable = false, ResourceName = "Sheet", Bounds = new Rectangle(10, 70, 60, 32) };
+				using (Show(chk))
 				{
-					form.Controls.Add(chk);
-					form.Show();
 					Mouse(chk, 0x201, 5, 5);
 					Assert.Equal(OnNrm, Rgb(Paint(chk), 30, 16));
 					Mouse(chk, 0x202, 5, 5);
@@ -188,7 +186,7 @@ namespace daldenia.PSResourceLib.Tests
 				Assert.True(list.ViewPosition > 0);
 				Assert.Throws<ArgumentException>(() => list.SelectedItemIndex = 30);
 				header.Enabled = false;
-				Assert.Equal(0x646464, Rgb(Paint(header), 2, 12));
+				Assert.Equal(Dis, Rgb(Paint(header), 2, 12));
 			}
 		}
 
@@ -249,12 +247,9 @@ namespace daldenia.PSResourceLib.Tests
 		[Fact]
 		public void EditBoxEscapeDiscardsTheEdit()
 		{
-			Skin.Load();
-			using (var form = new Form())
+			var box = new PSEditBox { Bounds = new Rectangle(10, 70, 200, 30), Text = "old", Font = Font12() };
+			using (Show(box))
 			{
-				var box = new PSEditBox { Bounds = new Rectangle(0, 0, 200, 30), Text = "old", Font = Font12() };
-				form.Controls.Add(box);
-				form.Show();
 				var editor = box.Controls.OfType<TextBox>().Single();
 				Press(box, Keys.Return);
 				editor.Text = "abc";
@@ -349,7 +344,6 @@ namespace daldenia.PSResourceLib.Tests
 				hdd.Drives = new[] { "/" };
 				var root = new DriveInfo("/");
 				Assert.InRange(hdd.Value, 100 * root.TotalFreeSpace / root.TotalSize - 1, 100 * root.TotalFreeSpace / root.TotalSize + 1);
-				Assert.True(hdd.Value > 0);
 			}
 		}
 

@@ -245,17 +245,23 @@ namespace daldenia.PSResourceLib.Tests
 		}
 
 		[Fact]
-		public void EditBoxEscapeDiscardsTheEdit()
+		public void EditBoxEscapeDiscardsTheEditAndEnterKeepsIt()
 		{
 			var box = new PSEditBox { Bounds = new Rectangle(10, 70, 200, 30), Text = "old", Font = Font12() };
 			using (Show(box))
 			{
 				var editor = box.Controls.OfType<TextBox>().Single();
 				Press(box, Keys.Return);
+				Assert.True(editor.Visible);
 				editor.Text = "abc";
 				Press(editor, Keys.Escape);
 				Assert.False(editor.Visible);
 				Assert.Equal("old", box.Text);
+				Press(box, Keys.Return);
+				editor.Text = "abc";
+				Press(editor, Keys.Return);
+				Assert.False(editor.Visible);
+				Assert.Equal("abc", box.Text);
 			}
 		}
 

@@ -1,10 +1,7 @@
 using System;
-using System.Drawing;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 using daldenia.PSResourceLib.Controls;
-using daldenia.PSResourceLib.Drawing;
 using Xunit;
 
 namespace daldenia.PSResourceLib.Tests
@@ -39,26 +36,6 @@ namespace daldenia.PSResourceLib.Tests
 			Assert.Equal(FormBorderStyle.None, form.FormBorderStyle);
 			form.Close();
 			Assert.True(form.IsDisposed);
-		}
-
-		[Fact]
-		public void EditBoxEntersEditingOnEnterAndLeavesWithTheTypedText()
-		{
-			Skin.Load();
-			using (var form = new Form())
-			{
-				var box = new PSEditBox { Bounds = new Rectangle(0, 0, 200, 30) };
-				box.Font = new PSFont("DejaVu Sans", 12, FontStyle.Regular, GraphicsUnit.Pixel);
-				form.Controls.Add(box);
-				form.Show();
-				var editor = box.Controls.OfType<TextBox>().Single();
-				Press(box, Keys.Return);
-				Assert.True(editor.Visible);
-				editor.Text = "abc";
-				Press(editor, Keys.Return);
-				Assert.False(editor.Visible);
-				Assert.Equal("abc", box.Text);
-			}
 		}
 
 		[Fact]

@@ -8,7 +8,7 @@ namespace daldenia.PSResourceLib.Example
 {
 	/// <summary>
 	/// The example: a main window whose first view holds one of each control.
-	/// Keys: the menu key (Apps) or a right click opens the popup menu, Backspace pops the second view,
+	/// Keys: the menu key (Apps, or F10) or a right click opens the popup menu, Backspace pops the second view,
 	/// the view-move bar's menu button (BackToMenu) reverts to the menu program.
 	/// </summary>
 	static class Program

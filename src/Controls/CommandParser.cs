@@ -18,6 +18,8 @@ namespace daldenia.PSResourceLib.Controls
 			{ Keys.Left, PSCommands.Left },			{ Keys.Right, PSCommands.Right },
 			{ Keys.Enter, PSCommands.Ok },			{ Keys.Escape, PSCommands.Cancel },
 			{ Keys.Back, PSCommands.Back },			{ Keys.Apps, PSCommands.Menu },
+			// Mono on X gives the menu key as Keys.None, so F10 is the menu key there too.
+			{ Keys.F10, PSCommands.Menu },
 			{ Keys.Home, PSCommands.Top },			{ Keys.End, PSCommands.End },
 			{ Keys.PageUp, PSCommands.ListPrev },	{ Keys.PageDown, PSCommands.ListNext },
 			{ Keys.F1, PSCommands.Blue },			{ Keys.F2, PSCommands.Red },

@@ -615,10 +615,14 @@ namespace daldenia.PSResourceLib.Controls {
 			base.OnInvalidated(e);
 			// A parent-painted control redraws through its parent; WndProc validates its own
 			// WM_PAINT so the control never paints itself.
-			if (Created && ParentPainting) {
+			// Mono's Invalidate(true) invalidates each child again, which would come back here.
+			if (Created && ParentPainting && !invalidatingParent_) {
+				invalidatingParent_ = true;
 				Parent.Invalidate(true);
+				invalidatingParent_ = false;
 			}
 		}
+		private bool invalidatingParent_;
 
 		protected override void WndProc(ref Message m) {
 			if (!PSDebug.IsDesignMode && ParentPainting && m.Msg == WinAPI.WM_PAINT) {

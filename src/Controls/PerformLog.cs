@@ -36,6 +36,7 @@ namespace daldenia.PSResourceLib.Controls
 		public void Dispose()
 		{
 			PerformLog.EndLog();
+			GC.SuppressFinalize(this);
 		}
 		#endregion
 
@@ -44,7 +45,7 @@ namespace daldenia.PSResourceLib.Controls
 		/// </summary>
 		~PerformLogEnabler()
 		{
-			// EndLog does nothing once outStrm_ is null, so after Dispose this call is harmless.
+			// Dispose suppresses this call, so it cannot end a later log.
 			PerformLog.EndLog();
 		}
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using daldenia.PSResourceLib.Controls;
@@ -36,6 +37,24 @@ namespace daldenia.PSResourceLib.Tests
 			Assert.Equal(FormBorderStyle.None, form.FormBorderStyle);
 			form.Close();
 			Assert.True(form.IsDisposed);
+		}
+
+		[Fact]
+		public void ParentPaintedControlRepaintsThroughItsParent()
+		{
+			Skin.Load();
+			using (var form = new Form())
+			{
+				var btn = new PSButton { Bounds = new Rectangle(10, 10, 100, 30), ParentPainting = true };
+				form.Controls.Add(btn);
+				form.Show();
+				Application.DoEvents();
+				int invalidated = 0;
+				form.Invalidated += (s, e) => invalidated++;
+				btn.Refresh();
+				Application.DoEvents();
+				Assert.True(invalidated > 0);
+			}
 		}
 
 		[Fact]

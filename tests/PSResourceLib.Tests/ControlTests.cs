@@ -37,25 +37,6 @@ namespace daldenia.PSResourceLib.Tests
 			return form;
 		}
 
-		/// <summary>Delivers a mouse message as the message loop does (0x201 down, 0x202 up, 0x200 move).</summary>
-		static void Mouse(Control c, int msg, int x, int y)
-		{
-			Message m = Message.Create(c.Handle, msg, (IntPtr)(msg == 0x202 ? 0 : 1), (IntPtr)((y << 16) | x));
-			c.WindowTarget.OnMessage(ref m);
-		}
-
-		static void Click(Control c, int x, int y)
-		{
-			Mouse(c, 0x201, x, y);
-			Mouse(c, 0x202, x, y);
-		}
-
-		static void Press(Control c, Keys key)
-		{
-			Message m = Message.Create(c.Handle, 0x0100, (IntPtr)(int)key, IntPtr.Zero);
-			if (!c.PreProcessMessage(ref m)) c.WindowTarget.OnMessage(ref m);
-		}
-
 		static Bitmap Paint(PSControl c)
 		{
 			var bmp = new Bitmap(c.Width, c.Height);
@@ -87,7 +68,7 @@ namespace daldenia.PSResourceLib.Tests
 			btn.Click += (s, e) => clicks++;
 			using (Show(btn, img, chk))
 			{
-				Click(btn, 20, 20);
+				Input.Click(btn, 20, 20);
 				Assert.Equal(1, clicks);
 				img.Enabled = false;
 				Assert.Equal(Dis, Rgb(Paint(img), 30, 15));
@@ -110,9 +91,9 @@ namespace daldenia.PSResourceLib.Tests
 				var chk = new PSImageCheckButton { Selectable = false, ResourceName = "Sheet", Bounds = new Rectangle(10, 70, 60, 32) };
 				using (Show(chk))
 				{
-					Mouse(chk, 0x201, 5, 5);
+					Input.Mouse(chk, 0x201, 5, 5);
 					Assert.Equal(OnNrm, Rgb(Paint(chk), 30, 16));
-					Mouse(chk, 0x202, 5, 5);
+					Input.Mouse(chk, 0x202, 5, 5);
 					chk.Enabled = false;
 					Assert.Equal(OnHil, Rgb(Paint(chk), 30, 16));
 				}
@@ -131,8 +112,8 @@ namespace daldenia.PSResourceLib.Tests
 			var box = new PSCheckBox { Bounds = new Rectangle(10, 150, 120, 30) };
 			using (Show(r1, r2, box))
 			{
-				Click(box, 5, 15);
-				Click(r2, 5, 15);
+				Input.Click(box, 5, 15);
+				Input.Click(r2, 5, 15);
 				Assert.False(r1.Checked);
 				Assert.True(r2.Checked && box.Checked);
 				Assert.Equal(OnNrm, Rgb(Paint(box), 5, 15));
@@ -178,7 +159,7 @@ namespace daldenia.PSResourceLib.Tests
 			{
 				list.Header = header;
 				Rectangle r = list.GetItemBounds(3);
-				Click(list, r.X + 5, r.Y + r.Height / 2);
+				Input.Click(list, r.X + 5, r.Y + r.Height / 2);
 				Assert.Equal(3, list.SelectedItemIndex);
 				Assert.Equal(1, changes);
 				Message m = Message.Create(list.Handle, 0x020A, (IntPtr)(-120 << 16), IntPtr.Zero);
@@ -201,13 +182,13 @@ namespace daldenia.PSResourceLib.Tests
 			combo.SelectedItemChanged += (s, e) => changes++;
 			using (Show(combo))
 			{
-				Click(combo, 10, 10);
+				Input.Click(combo, 10, 10);
 				Form menu = Application.OpenForms.Cast<Form>().Single(f => f.Text == "velromex.PSResourceLib.menu");
 				var list = menu.Controls.OfType<PSListBox>().Single();
 				Rectangle r = list.GetItemBounds(2);
 				// The first press selects the row, the second confirms it and closes the list.
-				Click(list, r.X + 5, r.Y + r.Height / 2);
-				Mouse(list, 0x201, r.X + 5, r.Y + r.Height / 2);
+				Input.Click(list, r.X + 5, r.Y + r.Height / 2);
+				Input.Mouse(list, 0x201, r.X + 5, r.Y + r.Height / 2);
 				Assert.True(menu.IsDisposed);
 				Assert.Equal(2, combo.SelectedItemIndex);
 				Assert.Equal(1, changes);
@@ -230,7 +211,7 @@ namespace daldenia.PSResourceLib.Tests
 			tabs.SelectedIndexChanged += (s, e) => changes++;
 			using (Show(tabs))
 			{
-				Click(tabs, 250, 20);
+				Input.Click(tabs, 250, 20);
 				Assert.Equal(1, tabs.SelectedIndex);
 				Assert.Equal(1, changes);
 				using (var bmp = new Bitmap(300, 40))
@@ -251,15 +232,15 @@ namespace daldenia.PSResourceLib.Tests
 			using (Show(box))
 			{
 				var editor = box.Controls.OfType<TextBox>().Single();
-				Press(box, Keys.Return);
+				Input.Press(box, Keys.Return);
 				Assert.True(editor.Visible);
 				editor.Text = "abc";
-				Press(editor, Keys.Escape);
+				Input.Press(editor, Keys.Escape);
 				Assert.False(editor.Visible);
 				Assert.Equal("old", box.Text);
-				Press(box, Keys.Return);
+				Input.Press(box, Keys.Return);
 				editor.Text = "abc";
-				Press(editor, Keys.Return);
+				Input.Press(editor, Keys.Return);
 				Assert.False(editor.Visible);
 				Assert.Equal("abc", box.Text);
 			}
@@ -273,9 +254,9 @@ namespace daldenia.PSResourceLib.Tests
 			using (Show(spin))
 			{
 				Paint(spin);
-				Click(spin, 108, 3);
+				Input.Click(spin, 108, 3);
 				Assert.Equal(1, spin.Value);
-				Click(spin, 60, 40);
+				Input.Click(spin, 60, 40);
 				Assert.Equal(Edit, Rgb(Paint(spin), 2, 12));
 			}
 		}
@@ -288,10 +269,10 @@ namespace daldenia.PSResourceLib.Tests
 			slider.ValueChanged += (s, e) => changes++;
 			using (Show(slider))
 			{
-				Mouse(slider, 0x201, 219, 15);
+				Input.Mouse(slider, 0x201, 219, 15);
 				Assert.Equal(10, slider.Value);
-				Mouse(slider, 0x200, 0, 15);
-				Mouse(slider, 0x202, 0, 15);
+				Input.Mouse(slider, 0x200, 0, 15);
+				Input.Mouse(slider, 0x202, 0, 15);
 				Assert.Equal(0, slider.Value);
 				Assert.Equal(2, changes);
 			}
@@ -306,9 +287,9 @@ namespace daldenia.PSResourceLib.Tests
 			using (Show(date))
 			{
 				Paint(date);
-				Click(date, 20, 40);
+				Input.Click(date, 20, 40);
 				Point down = Find(Paint(date), OnNrm, 40);
-				Click(date, down.X + 2, down.Y + 2);
+				Input.Click(date, down.X + 2, down.Y + 2);
 				Assert.Equal(9, date.Date.Hour);
 				Assert.Equal(OnHil, Rgb(Paint(date), down.X + 2, down.Y + 2));
 			}
@@ -324,13 +305,13 @@ namespace daldenia.PSResourceLib.Tests
 			using (Show(zip))
 			{
 				Paint(zip);
-				Click(zip, 9, 40);
+				Input.Click(zip, 9, 40);
 				Point up = Find(Paint(zip), OnNrm);
-				Click(zip, up.X + 2, up.Y + 2);
+				Input.Click(zip, up.X + 2, up.Y + 2);
 				zip.OnPSCommand(new PSCommandEventArgs { Command = PSCommands.CancelButton });
 				Assert.Equal("1000000", zip.Value);
 				Assert.Equal(1, completed);
-				Click(zip, up.X + 2, up.Y + 2);
+				Input.Click(zip, up.X + 2, up.Y + 2);
 				Assert.Equal("1000000", zip.Value);
 				Assert.Equal(1, completed);
 			}
@@ -379,7 +360,7 @@ namespace daldenia.PSResourceLib.Tests
 			{
 				bar.SetInfo(new[] { new InputInfoData(RCKeys.Enter, "OK"), new InputInfoData(RCKeys.Menu, "Menu") });
 				Paint(bar);
-				Click(bar, 590, 20);
+				Input.Click(bar, 590, 20);
 				Assert.Equal(PSCommands.Menu, clicked);
 			}
 		}
@@ -443,7 +424,7 @@ namespace daldenia.PSResourceLib.Tests
 				if (dlg == null) return;
 				timer.Stop();
 				var buttons = dlg.Controls.OfType<PSButton>().OrderBy(b => b.Left).ToArray();
-				Click(buttons[index], 5, 5);
+				Input.Click(buttons[index], 5, 5);
 			};
 			timer.Start();
 			Assert.Equal(expected, MessageDialog.Show(null, "message", "title", new[] { "A", "B", "C" }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1));

@@ -24,25 +24,6 @@ namespace daldenia.PSResourceLib.Tests
 	{
 		static readonly int Red = Color.Red.ToArgb(), Blue = Color.Blue.ToArgb(), Lime = Color.Lime.ToArgb();
 
-		/// <summary>Sends a key down and up as the message loop does: PreProcessMessage, then the window procedure.</summary>
-		static void Key(Control c, Keys key)
-		{
-			foreach (int msg in new[] { 0x100, 0x101 })
-			{
-				Message m = Message.Create(c.Handle, msg, (IntPtr)(int)key, IntPtr.Zero);
-				if (!c.PreProcessMessage(ref m)) c.WindowTarget.OnMessage(ref m);
-			}
-		}
-
-		static void Click(Control c)
-		{
-			foreach (int msg in new[] { 0x201, 0x202 })
-			{
-				Message m = Message.Create(c.Handle, msg, (IntPtr)(msg == 0x201 ? 1 : 0), (IntPtr)((5 << 16) | 5));
-				c.WindowTarget.OnMessage(ref m);
-			}
-		}
-
 		/// <summary>
 		/// Calls show, which runs a modal loop; inside it a timer runs act on the shown form of type
 		/// T, as a user would act on it, and closes the form if act left it open.
@@ -175,8 +156,8 @@ namespace daldenia.PSResourceLib.Tests
 				() => MessageDialog.Show("message", "title", buttons, MessageBoxIcon.Question, def),
 				dlg =>
 				{
-					foreach (Keys k in moves) Key(focused(dlg), k);
-					Key(focused(dlg), Keys.Enter);
+					foreach (Keys k in moves) Input.Press(focused(dlg), k);
+					Input.Press(focused(dlg), Keys.Enter);
 				}));
 		}
 
@@ -221,7 +202,7 @@ namespace daldenia.PSResourceLib.Tests
 						int band = (int)(56 * d.SizeRatio);
 						Assert.Contains(Enumerable.Range(0, close.Left), x => Enumerable.Range(0, band).Any(y => bmp.GetPixel(x, y).R > 128));
 					}
-					if (key == Keys.None) Click(close); else Key(d, key);
+					if (key == Keys.None) Input.Click(close, 5, 5); else Input.Press(d, key);
 				}));
 				owner.Close();
 			}

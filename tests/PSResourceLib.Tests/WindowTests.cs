@@ -13,14 +13,6 @@ namespace daldenia.PSResourceLib.Tests
 		{
 		}
 
-		/// <summary>Delivers a key as the message loop does: PreProcessMessage, then the window procedure.</summary>
-		static void Press(Control c, Keys key)
-		{
-			Message m = Message.Create(c.Handle, 0x0100, (IntPtr)(int)key, IntPtr.Zero);
-			if (!c.PreProcessMessage(ref m)) c.WindowTarget.OnMessage(ref m);
-			Application.DoEvents();
-		}
-
 		[Fact]
 		public void AppFormStartsMaximizedTogglesWithF11AndCloses()
 		{
@@ -29,10 +21,10 @@ namespace daldenia.PSResourceLib.Tests
 			form.Show();
 			Application.DoEvents();
 			Assert.Equal(PSWindowMode.Maximized, form.WindowMode);
-			Press(form, Keys.F11);
+			Input.Press(form, Keys.F11);
 			Assert.Equal(PSWindowMode.Normal, form.WindowMode);
 			Assert.Equal(FormBorderStyle.Sizable, form.FormBorderStyle);
-			Press(form, Keys.F11);
+			Input.Press(form, Keys.F11);
 			Assert.Equal(PSWindowMode.Maximized, form.WindowMode);
 			Assert.Equal(FormBorderStyle.None, form.FormBorderStyle);
 			form.Close();

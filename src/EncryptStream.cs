@@ -7,7 +7,7 @@ namespace daldenia.PSResourceLib
 	/// <summary>
 	/// Write-only stream that encrypts what is written with AES-256-CBC (key = SHA-256 of the given
 	/// bytes) into the base stream, which starts with the random 16-byte IV. Close writes the final
-	/// block but leaves the base stream open for its owner to close.
+	/// block and closes the base stream.
 	/// </summary>
 	public class EncryptStream : Stream
 	{
@@ -22,7 +22,7 @@ namespace daldenia.PSResourceLib
 			{
 				aes.Key = sha.ComputeHash(key);
 				base_.Write(aes.IV, 0, aes.IV.Length);
-				crypto_ = new CryptoStream(base_, aes.CreateEncryptor(), CryptoStreamMode.Write, true);
+				crypto_ = new CryptoStream(base_, aes.CreateEncryptor(), CryptoStreamMode.Write);
 			}
 		}
 

@@ -256,6 +256,7 @@ namespace daldenia.PSResourceLib
         public static Region CreateImageRegion(Bitmap img, Rectangle rec, uint transparentColor)
         {
             Region rgn = new Region();
+            rgn.MakeEmpty();
             BitmapData data = img.LockBits(rec, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
             for (int yi = 0; yi < data.Height; yi++)
             {

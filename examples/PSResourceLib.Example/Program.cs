@@ -85,7 +85,10 @@ namespace daldenia.PSResourceLib.Example
 			var panel = new PSPanel { Bounds = new Rectangle(740, 180, 200, 60) };
 			panel.Controls.Add(new PSLabel { Text = "PSPanel", Bounds = new Rectangle(10, 10, 180, 40) });
 			var mapped = new PSMappedLayoutPanel { Bounds = new Rectangle(740, 250, 200, 70) };
-			mapped.Controls.Add(new PSButton { Text = "Mapped", Bounds = new Rectangle(10, 10, 180, 50) });
+			var mappedButton = new PSButton { Text = "Mapped" };
+			mapped.Controls.Add(mappedButton);
+			mapped.SetTablePosition(mappedButton, ControlAlignment.MiddleCenter);
+			mapped.SetAlignmentMargin(mappedButton, new Padding(10));
 			return new Control[] {
 				new PSButton { Text = "PSButton", Bounds = new Rectangle(20, 20, 140, 36) },
 				new PSImageButton { ResourceName = "ImageButton", Bounds = new Rectangle(180, 20, 36, 36) },
@@ -97,7 +100,7 @@ namespace daldenia.PSResourceLib.Example
 				new PSEditBox { Text = "PSEditBox", Bounds = new Rectangle(20, 180, 200, 32) },
 				combo,
 				new PSSpinBox { MaxValue = 99, Value = 42, Bounds = new Rectangle(240, 180, 110, 72) },
-				new PSSliderBar { Maximum = 100, Value = 30, Bounds = new Rectangle(20, 330, 330, 28) },
+				new PSSliderBar { Maximum = 100, Value = 30, SmallChange = 5, Bounds = new Rectangle(20, 330, 330, 28) },
 				new PSProgressBar { Value = 60, Bounds = new Rectangle(20, 370, 330, 20) },
 				hdd,
 				new PSDateSelectControl { Bounds = new Rectangle(20, 430, 330, 40) },

@@ -62,7 +62,7 @@ namespace daldenia.PSResourceLib.Controls {
 		public override AnchorStyles Anchor {
 			get;
 			set;
-		}
+		} = AnchorStyles.Top | AnchorStyles.Left;
 
 		/// <summary>
 		///  デザイナー用に非表示に設定

@@ -666,7 +666,7 @@ namespace daldenia.PSResourceLib.Controls
                     // The interval strip at the bottom of the slot is left blank.
                     stringRec.Height -= this.itemInterval_;
 
-                    StringFormat sf = StringFormat.GenericTypographic;
+                    StringFormat sf = (StringFormat)StringFormat.GenericTypographic.Clone();
                     sf.Alignment = StringAlignment.Near;
                     sf.LineAlignment = StringAlignment.Center;
                     sf.HotkeyPrefix = HotkeyPrefix.None;

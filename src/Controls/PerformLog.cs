@@ -122,7 +122,7 @@ namespace daldenia.PSResourceLib.Controls
 				DateTime dt = DateTime.Now;
 				logPath = Path.Combine(
 					Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
-					@"velromex\PSResourceLib");
+					"velromex", "PSResourceLib");
 				if ( !Directory.Exists(logPath) ) Directory.CreateDirectory(logPath);
 				// The file name has month through second, so two runs within one second overwrite
 				// the same file.

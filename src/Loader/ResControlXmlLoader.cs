@@ -129,7 +129,7 @@ namespace daldenia.PSResourceLib.Loader
                     string ids = nn.Attributes["id"].Value;
                     string[] idss = ids.Split(
                         new char[] {','}, StringSplitOptions.RemoveEmptyEntries);
-                    string val = nn.Attributes["value"].Value;
+                    string val = XmlLib.GetAttrVal(nn, "value");
                     foreach (string id in idss)
                     {
                         ImageElement img = null;

@@ -168,6 +168,9 @@ namespace daldenia.PSResourceLib.Tests
 				Assert.Throws<ArgumentException>(() => list.SelectedItemIndex = 30);
 				header.Enabled = false;
 				Assert.Equal(Dis, Rgb(Paint(header), 2, 12));
+				// painting rows leaves the shared StringFormat, which an edit box's TextBox draws with, as it was
+				list.Refresh();
+				Assert.Equal(StringAlignment.Near, StringFormat.GenericTypographic.LineAlignment);
 			}
 		}
 
@@ -418,16 +421,20 @@ namespace daldenia.PSResourceLib.Tests
 		{
 			Skin.Load();
 			var timer = new Timer { Interval = 100 };
+			bool placed = false;
 			timer.Tick += (s, e) =>
 			{
 				Form dlg = Application.OpenForms.OfType<MessageDialog>().FirstOrDefault();
 				if (dlg == null) return;
 				timer.Stop();
 				var buttons = dlg.Controls.OfType<PSButton>().OrderBy(b => b.Left).ToArray();
+				// the buttons stay where the dialog placed them when it sized itself
+				placed = buttons.All(b => b.Left >= 0 && b.Top >= 0);
 				Input.Click(buttons[index], 5, 5);
 			};
 			timer.Start();
 			Assert.Equal(expected, MessageDialog.Show(null, "message", "title", new[] { "A", "B", "C" }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1));
+			Assert.True(placed);
 			timer.Dispose();
 		}
 
@@ -441,7 +448,7 @@ namespace daldenia.PSResourceLib.Tests
 			using (new PerformLogEnabler(name + "b"))
 			{
 			}
-			string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"velromex\PSResourceLib");
+			string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "velromex", "PSResourceLib");
 			string[] logs = Directory.GetFiles(dir, name + "b_*_pfm.txt");
 			Assert.Single(logs);
 			foreach (string f in Directory.GetFiles(dir, name + "*")) File.Delete(f);

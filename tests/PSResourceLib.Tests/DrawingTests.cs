@@ -48,5 +48,22 @@ namespace daldenia.PSResourceLib.Tests
 				Assert.Equal(new Rectangle(60, 45, 330, 210), child.Bounds);
 			}
 		}
+
+		[Fact]
+		public void ImageRegionHoldsOnlyTheOpaquePixels()
+		{
+			using (var bmp = new Bitmap(3, 1))
+			{
+				bmp.SetPixel(0, 0, Color.Red);
+				bmp.SetPixel(1, 0, Color.Black); // the transparent colour of the default overload
+				bmp.SetPixel(2, 0, Color.Red);
+				using (Region rgn = GraphicsLib.CreateImageRegion(bmp, new Rectangle(0, 0, 3, 1)))
+				{
+					Assert.True(rgn.IsVisible(0, 0));
+					Assert.False(rgn.IsVisible(1, 0));
+					Assert.True(rgn.IsVisible(2, 0));
+				}
+			}
+		}
 	}
 }

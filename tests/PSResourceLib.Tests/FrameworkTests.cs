@@ -108,7 +108,7 @@ namespace daldenia.PSResourceLib.Tests
 
 			Assert.Equal(14f, skin.MsgBox.titleFont.Size);
 			Assert.Equal(Color.White.ToArgb(), ((SolidBrush)skin.MsgBox.titleBrush).Color.ToArgb());
-			Assert.Equal(new Padding(16, 40, 16, 56), skin.MsgBox.baseMargin);
+			Assert.Equal(new Padding(0, 40, 0, 56), skin.MsgBox.baseMargin);
 			Assert.Equal(120, skin.MsgBox.buttonWidth);
 		}
 

@@ -64,6 +64,7 @@ namespace daldenia.PSResourceLib.Tests
 			Assert.Equal(new Rectangle(2, 0, 2, 2), off.Rect);
 			Assert.Equal(Color.Red.ToArgb(), on.Image.GetPixel(on.X, on.Y).ToArgb());
 			Assert.Equal(Color.Blue.ToArgb(), off.Image.GetPixel(off.X, off.Y).ToArgb());
+			Assert.Null(c.TryGetImage("none"));
 
 			ResProperty p = c.Props;
 			Assert.Equal(1, p.GetInt("b"));
@@ -101,6 +102,7 @@ namespace daldenia.PSResourceLib.Tests
 			string path = Path.Combine(Path.GetTempPath(), "PSResourceLibTests.enc.log");
 			byte[] key = Encoding.UTF8.GetBytes("test key");
 			PSDebug.CreateLogFile(path, key);
+			PSDebug.CreateLogFile(path, key); // replaces the open log
 			PSDebug.Log("secret line {0}", 42);
 			PSDebug.CloseLogFile();
 			byte[] data = File.ReadAllBytes(path);

@@ -56,7 +56,7 @@ namespace daldenia.PSResourceLib.Tests
 			using (new PerformLogEnabler(name))
 			{
 			}
-			string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"velromex\PSResourceLib");
+			string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "velromex", "PSResourceLib");
 			string[] logs = Directory.GetFiles(dir, name + "_*_pfm.txt");
 			Assert.Single(logs);
 			File.Delete(logs[0]);

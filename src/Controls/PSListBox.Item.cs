@@ -729,6 +729,7 @@ namespace daldenia.PSResourceLib.Controls
                             });
                         }
                     }
+                    sf.Dispose();
                 }
             }
         }

@@ -47,7 +47,7 @@ namespace daldenia.PSResourceLib
 		public static Stream OpenStream(string path, bool load)
 		{
 			string dir = Path.GetDirectoryName(path);
-			if (Directory.Exists(dir) == false)
+			if (string.IsNullOrEmpty(dir) == false && Directory.Exists(dir) == false)
 			{
 				Directory.CreateDirectory(dir);
 			}
@@ -58,7 +58,7 @@ namespace daldenia.PSResourceLib
 				{
 					return null;
 				}
-				return File.Open(path, FileMode.Open);
+				return File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read);
 			}
 			else
 			{

@@ -115,12 +115,18 @@ namespace daldenia.PSResourceLib
         {
             // The fill is inset by one pixel on every side so that the border drawn afterwards
             // does not overwrite it.
-            g.FillRectangle(new SolidBrush(fill), new Rectangle(r.X + 1, r.Y + 1, r.Width - 2, r.Height - 2));
+            using (SolidBrush brush = new SolidBrush(fill))
+            {
+                g.FillRectangle(brush, new Rectangle(r.X + 1, r.Y + 1, r.Width - 2, r.Height - 2));
+            }
             // DrawRectangle draws one pixel wider and taller than the rectangle, so the size is
             // reduced by one to keep the border inside r.
             r.Width -= 1;
             r.Height -= 1;
-            g.DrawRectangle(new Pen(border), r);
+            using (Pen pen = new Pen(border))
+            {
+                g.DrawRectangle(pen, r);
+            }
         }
 
         /// <summary>
@@ -179,7 +185,10 @@ namespace daldenia.PSResourceLib
                         // at design time.
                         txt = Resources.ControlTestText;
                     }
-                    g.DrawString(txt, ctrl.Font, new SolidBrush(col2), r);
+                    using (Brush brush = new SolidBrush(col2))
+                    {
+                        g.DrawString(txt, ctrl.Font, brush, r);
+                    }
                 }
             }
 

@@ -70,7 +70,7 @@ namespace daldenia.PSResourceLib {
         }
 
         public static void LogException( string title, Exception ex ) {
-            Log( "Exception : " + title );
+            Log( "Exception : {0}", title );
             LogException( ex );
         }
         /// <summary>
@@ -87,7 +87,7 @@ namespace daldenia.PSResourceLib {
             log( timeString() + ex.GetType().Name + " : " + ex.Message  );
             if ( ex.Data != null ) {
                 foreach ( var o in ex.Data.Keys ) {
-                    log( o.ToString() + " : " + ex.Data[o].ToString() );
+                    log( o.ToString() + " : " + ex.Data[o] );
                 }
             }
             if ( ex.StackTrace != null ) {

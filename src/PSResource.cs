@@ -131,8 +131,14 @@ namespace daldenia.PSResourceLib
                 loader = new DiskResourceLoader();
 
             var xml = new PSResourceXmlLoader();
-            xml.Load(loader, new PSResourceEditor(target), resName);
-            loader.Dispose();
+            try
+            {
+                xml.Load(loader, new PSResourceEditor(target), resName);
+            }
+            finally
+            {
+                loader.Dispose();
+            }
 
             stp.Stop();
 
@@ -340,6 +346,7 @@ namespace daldenia.PSResourceLib
             foreach (var it in t.GetFields())
             {
                 object obj = it.GetValue(target);
+                if (obj == null) continue;
                 Type ot = obj.GetType();
 
                 // ResControl

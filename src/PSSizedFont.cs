@@ -36,6 +36,10 @@ namespace daldenia.PSResourceLib
                 // At ratio 1 the prototype is reused instead of creating a new font.
                 if (ctrl_.SizeRatio == 1)
                 {
+                    if (curFont_ != prototype_)
+                    {
+                        curFont_.Dispose();
+                    }
                     curFont_ = prototype_;
                 }
                 else

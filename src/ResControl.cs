@@ -111,7 +111,7 @@ namespace daldenia.PSResourceLib
             if (id != null && subCtrls_ != null)
             {
                 foreach (ResControl rc in subCtrls_.Values)
-                    if (rc.ID == id) return rc;
+                    if (rc != null && rc.ID == id) return rc;
             }
 
             if (super_ != null)

@@ -86,7 +86,7 @@ namespace daldenia.PSResourceLib.Loader
 			using(var b = (Bitmap)Bitmap.FromFile(path)) {
 				var newbmp = new Bitmap(b.Width, b.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 				using(var g = Graphics.FromImage(newbmp)) {
-					g.DrawImage(b, 0, 0);
+					g.DrawImage(b, 0, 0, b.Width, b.Height);
 				}
 				cachedImage_[name] = newbmp;
 				return newbmp;

@@ -91,7 +91,9 @@ namespace daldenia.PSResourceLib.Loader
                     // A rect of "*" means the whole image.
                     if (rect == "*")
                     {
-                        ie.Rect = new Rectangle(0, 0, img.Width, img.Height);
+                        // With the file "null" there is no image, and Rect is left unset.
+                        if (img != null)
+                            ie.Rect = new Rectangle(0, 0, img.Width, img.Height);
                     }
                     else
                     {

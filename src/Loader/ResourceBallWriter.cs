@@ -39,7 +39,10 @@ namespace daldenia.PSResourceLib.Loader
 			{
 				name += ".xml";
 			}
-			loadedDocuments_.Add(name);
+			if (loadedDocuments_.Contains(name) == false)
+			{
+				loadedDocuments_.Add(name);
+			}
 			return doc;
 		}
 

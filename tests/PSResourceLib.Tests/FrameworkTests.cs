@@ -65,6 +65,7 @@ namespace daldenia.PSResourceLib.Tests
 		{
 			public ButtonGroupControl WCB_ButGroup = new ButtonGroupControl();
 			public MessageControl MsgBox = new MessageControl();
+			public string Title; // left null: skipped
 
 			public class ButtonGroupControl
 			{
@@ -389,6 +390,7 @@ namespace daldenia.PSResourceLib.Tests
 			var svc = new EditorService { DropDown = c => c.Text = "one\r\ntwo" };
 			Assert.Equal(UITypeEditorEditStyle.DropDown, text.GetEditStyle(null));
 			Assert.Equal("one\r\ntwo", text.EditValue(null, svc, "one"));
+			Assert.Equal("one\r\ntwo", text.EditValue(null, svc, null));
 
 			var align = (UITypeEditor)Activator.CreateInstance(Type.GetType(typeof(PSMappedLayoutPanel).GetMethod("GetTablePosition")
 				.GetCustomAttributes(typeof(EditorAttribute), false).Cast<EditorAttribute>().Single().EditorTypeName), true);

@@ -52,6 +52,7 @@ namespace daldenia.PSResourceLib.Tests
 		static void assertTestSkin()
 		{
 			PSResource res = PSResource.Instance;
+			// from TestSkinParts/Global.xml, included by both documents
 			Assert.Equal(1234, res.GlobalProp.MouseHoldDetectTime);
 			ResControl c = res.GetControl("Child");
 			// inherit="Base" (from the included TestSkinParts/Base.xml); pos moves only the location
@@ -59,6 +60,8 @@ namespace daldenia.PSResourceLib.Tests
 			Assert.Equal(7, c.Props.GetInt("baseInt"));
 			Assert.Equal(new Size(1, 1), res.GetControl("Child/inner").Bounds.Size);
 			Assert.Same(res.GetControl("Linked"), c.GetSubControl("Linked"));
+			// declared after the link, before it is resolved
+			Assert.Same(res.GetControl("Linked"), res.GetControl("Child/linkedCopy").InheritControl);
 			// aliases "on, off" of the sprite sheet's elements: left half red, right half blue
 			ImageElement on = c.GetImage("on"), off = c.GetImage("off");
 			Assert.Equal(new Rectangle(2, 0, 2, 2), off.Rect);

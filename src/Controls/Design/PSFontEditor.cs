@@ -23,10 +23,11 @@ namespace daldenia.PSResourceLib.Controls.Design {
 			}
 			IWindowsFormsEditorService svc = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
 			if ( svc != null ) {
-				PSFontEditorDialog dlg = new PSFontEditorDialog( (PSFont)value );
-				// Cancelling the dialog keeps the original value.
-				if( svc.ShowDialog( dlg ) == DialogResult.OK ) {
-					value = dlg.EditValue;
+				using( PSFontEditorDialog dlg = new PSFontEditorDialog( (PSFont)value ) ) {
+					// Cancelling the dialog keeps the original value.
+					if( svc.ShowDialog( dlg ) == DialogResult.OK ) {
+						value = dlg.EditValue;
+					}
 				}
 			}
 			return value;

@@ -61,7 +61,7 @@ namespace daldenia.PSResourceLib.Controls.Design {
 			ITypeDescriptorContext context,
 			IServiceProvider provider,
 			object value) {
-			if(value.GetType() != typeof(string)) return value;
+			if(value != null && value.GetType() != typeof(string)) return value;
 			IWindowsFormsEditorService service = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
 			// Without the editor service the value comes back unchanged.
 			if(service != null) {

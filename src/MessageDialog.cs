@@ -309,10 +309,10 @@ namespace daldenia.PSResourceLib
             {
                 // メッセージエリアの水平サイズ算出
                 Rectangle workingArea = Screen.PrimaryScreen.WorkingArea;
-                // Text is measured against the primary screen's working area minus the message
-                // margins, so a long message wraps at that width instead of growing the dialog
-                // past the screen.
-                int msgAreaMaxWidth = workingArea.Width - msgMargin.Horizontal;
+                // Text is measured against the primary screen's working area minus the base and
+                // message margins, so a long message wraps at that width instead of growing the
+                // dialog past the screen.
+                int msgAreaMaxWidth = workingArea.Width - baseMargin.Horizontal - msgMargin.Horizontal;
                 // The scaled icon width is taken off the wrap width because the icon sits to the
                 // left of the message on the same row.
                 if (icon_ != null) msgAreaMaxWidth -= (int)(icon_.Width * sizeRatio);
@@ -381,7 +381,7 @@ namespace daldenia.PSResourceLib
                 // ダイアログ全体のサイズ算出（アイコン付きなので調整アリ）
                 dialogSize.Width = MathEx.Max(
                     titleMargin.Horizontal + titleSize.Width,       //title
-                    msgMargin.Horizontal + iconSize.Width + msgSize.Width,  //body
+                    baseMargin.Horizontal + msgMargin.Horizontal + iconSize.Width + msgSize.Width,  //body
                     buttonMargin.Horizontal + buttonAreaSize.Width//button
                     );
                 // The body row is as tall as the taller of icon and message, so a one-line message
@@ -428,7 +428,7 @@ namespace daldenia.PSResourceLib
                 // ダイアログ全体のサイズ算出（アイコン付きではないので簡単）
                 dialogSize.Width = MathEx.Max(
                     titleMargin.Horizontal + titleSize.Width,       //title
-                    msgMargin.Horizontal + msgSize.Width,  //body
+                    baseMargin.Horizontal + msgMargin.Horizontal + msgSize.Width,  //body
                     buttonMargin.Horizontal + buttonAreaSize.Width//button
                     );
                 // The button row is not added here because it lives inside baseMargin.Bottom,

@@ -152,12 +152,14 @@ namespace daldenia.PSResourceLib {
 		/// スタック上のビューを 取り出して破棄します。
 		/// </summary>
 		public void PopView() {
-			if(curViewStack_.Count > 0) {
+			if(curViewStack_ != null && curViewStack_.Count > 0) {
 				Controls.PSView old = curViewStack_[curViewStack_.Count - 1];
 				curViewStack_.RemoveAt(curViewStack_.Count - 1);
-				// Popping the last view sends no notification.
+				// Popping the last view notifies null, so listeners stop using it before disposal.
 				if(curViewStack_.Count > 0) {
 					viewChanged(curViewStack_[curViewStack_.Count - 1]);
+				} else {
+					viewChanged(null);
 				}
 				// A view still on the playing stack is left alive because that stack still owns
 				// it.

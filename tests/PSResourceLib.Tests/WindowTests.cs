@@ -11,6 +11,17 @@ namespace daldenia.PSResourceLib.Tests
 	{
 		class MainForm : PSAppForm
 		{
+			public readonly StackedViewManager Views = new StackedViewManager();
+
+			public MainForm()
+			{
+				Views.ViewChanged += SetActiveView;
+			}
+
+			public PSView Current
+			{
+				get { return ActiveView; }
+			}
 		}
 
 		[Fact]
@@ -29,6 +40,22 @@ namespace daldenia.PSResourceLib.Tests
 			Assert.Equal(FormBorderStyle.None, form.FormBorderStyle);
 			form.Close();
 			Assert.True(form.IsDisposed);
+		}
+
+		[Fact]
+		public void PoppingTheLastViewLeavesTheFormWithoutAView()
+		{
+			Skin.Load();
+			using (var form = new MainForm())
+			{
+				form.Show();
+				var view = new PSView();
+				form.Views.OpenView(view, false);
+				Assert.Same(view, form.Current);
+				form.Views.PopView();
+				Assert.True(view.IsDisposed);
+				Assert.Null(form.Current);
+			}
 		}
 
 		[Fact]

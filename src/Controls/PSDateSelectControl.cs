@@ -346,10 +346,15 @@ namespace daldenia.PSResourceLib.Controls
 				switch(curEditElement_)
 				{
 					case EditElement.Month:
-						// 選択可能な月が1年以内
-						if (minDate_.Month < maxDate_.Month)
+						// 選択可能な月が1年以内; a range of twelve months or more also takes the month
+						// in the current year, bounded by the minimum's and maximum's months only in
+						// their own years.
+						if (minDate_.Month < maxDate_.Month ||
+						    (maxDate_.Year - minDate_.Year) * 12 + maxDate_.Month - minDate_.Month >= 12)
 						{
-							if ((minDate_.Month <= inputNum_) && (inputNum_ <= maxDate_.Month)) 
+							int firstMonth = (curDate_.Year == minDate_.Year) ? minDate_.Month : 1;
+							int lastMonth = (curDate_.Year == maxDate_.Year) ? maxDate_.Month : 12;
+							if ((firstMonth <= inputNum_) && (inputNum_ <= lastMonth)) 
 							{
 								newDate = new DateTime(curDate_.Year, inputNum_, 
 									curDate_.Day, curDate_.Hour, curDate_.Minute, 0);

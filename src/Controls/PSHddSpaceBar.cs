@@ -84,7 +84,7 @@ namespace daldenia.PSResourceLib.Controls
 
     [Browsable(true)]
     [DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Visible)]
-    [DefaultValue(true)]
+    [DefaultValue(0L)]
     public long SafeFreeSpace
     {
       get;

@@ -52,6 +52,11 @@ namespace daldenia.PSResourceLib.Controls
 				scrollTimer_.Dispose();
 				scrollTimer_ = null;
 			}
+			if (disposing && strFmt_ != null)
+			{
+				strFmt_.Dispose();
+				strFmt_ = null;
+			}
 			base.Dispose(disposing);
 		}
 
@@ -379,6 +384,10 @@ namespace daldenia.PSResourceLib.Controls
 			}
 			format.Trimming = StringTrimming.None;
 			GraphicsLib.SetTextAlignFormat(format, this.TextAlign);
+			if (strFmt_ != null)
+			{
+				strFmt_.Dispose();
+			}
 			strFmt_ = format;
 		}
 	}

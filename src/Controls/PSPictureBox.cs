@@ -123,6 +123,7 @@ namespace daldenia.PSResourceLib.Controls {
 		/// </summary>
 		/// <param name="e">イベント データを格納している EventArgs。</param>
 		protected override void OnGotFocus(EventArgs e) {
+			base.OnGotFocus(e);
 			// フォーカスを受け取ると再描画されるようにします。
 			Refresh();
 		}

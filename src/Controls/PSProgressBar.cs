@@ -150,7 +150,8 @@ namespace daldenia.PSResourceLib.Controls
         var valueRec = GraphicsLib.AddMargin(rec, valueMargin_);
         var recZ = valueRec;
         // Width is scaled by the fraction done; width 200, Min 0, Max 100, Value 25 gives 50.
-        recZ.Width = recZ.Width * (Value - Minimum) / (Maximum - Minimum);
+        // The product is taken in long so that large ranges do not overflow.
+        recZ.Width = (int)((long)recZ.Width * (Value - Minimum) / (Maximum - Minimum));
         if (recZ.Width > 0)
         {
           // The full value image is drawn but clipped to the filled part, so it is revealed rather

@@ -142,9 +142,13 @@ namespace daldenia.PSResourceLib.Controls
 			Rectangle tabRect;
 			if (resrc == null || Tabs == null)
 			{
-				tabRect = rec;
-				tabRect.Y = tabRect.Bottom - underline_.Rect.Height;
-				GraphicsLib.DrawImage(g, tabRect, underline_);
+				// Without a resource there is no underline image yet, and nothing is drawn.
+				if (underline_ != null)
+				{
+					tabRect = rec;
+					tabRect.Y = tabRect.Bottom - underline_.Rect.Height;
+					GraphicsLib.DrawImage(g, tabRect, underline_);
+				}
 				return;
 			}
 

@@ -319,9 +319,9 @@ namespace daldenia.PSResourceLib.Controls
 			base.OnMouseWheel(e);
 
 			if(editMode_) {
-				// One notch of 120 steps one digit; smaller deltas give 0 and so step down, since
-				// addValue treats anything not positive as -1.
-				addValue(e.Delta / 120);
+				// Each wheel message steps one digit in the direction of its delta, however small;
+				// addValue looks only at the sign.
+				addValue(e.Delta);
 			}
 		}
 

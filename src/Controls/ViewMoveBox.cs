@@ -57,7 +57,9 @@ namespace daldenia.PSResourceLib.Controls {
                 GraphicsLib.DrawBorderedRectangle( e.Graphics, ClientRectangle, Color.White, Color.Gray );
                 Rectangle rec = ClientRectangle;
                 rec.Inflate( -3, -3 );
-                e.Graphics.DrawString( GetType().Name, new Font( "Arial", 10 ), Brushes.Black, rec );
+                using ( Font font = new Font( "Arial", 10 ) ) {
+                    e.Graphics.DrawString( GetType().Name, font, Brushes.Black, rec );
+                }
             } else {
                 base.OnPaint( e );
             }

@@ -60,7 +60,9 @@ namespace daldenia.PSResourceLib.Controls {
 				Rectangle r = this.ClientRectangle;
 				r.Inflate( -3, -3 );
 				// Placeholder shows the runtime type name inset 3 pixels from the border.
-				e.Graphics.DrawString( this.GetType().Name, new Font("Arial",10), Brushes.Black, r );
+				using( Font font = new Font("Arial",10) ) {
+					e.Graphics.DrawString( this.GetType().Name, font, Brushes.Black, r );
+				}
 			}
 		}
 		#endregion

@@ -203,6 +203,12 @@ namespace daldenia.PSResourceLib.Tests
 			public void PaintInto(Graphics g, Rectangle rec) { OnPaintFullImage(g, rec); }
 		}
 
+		/// <summary>A tab header with no default resource: it is painted with none assigned.</summary>
+		class BareTabStrip : TabStrip
+		{
+			public BareTabStrip() { DefaultResourceName = null; }
+		}
+
 		/// <summary>Tabs 120 wide from leftOffset 8 with interval 4: the second spans 132 to 252, and the underline
 		/// right of it is the 10 pixels left. (Mono draws a stretched sub-image at most at its own 25 pixel width.)</summary>
 		[Fact]
@@ -224,6 +230,7 @@ namespace daldenia.PSResourceLib.Tests
 					Assert.Equal(OnNrm, Rgb(bmp, 8, 39));
 					Assert.Equal(OnNrm, Rgb(bmp, 261, 39));
 					Assert.NotEqual(OnNrm, Rgb(bmp, 270, 39));
+					using (var bare = new BareTabStrip()) bare.PaintInto(g, new Rectangle(0, 0, 262, 40));
 				}
 			}
 		}
@@ -298,6 +305,20 @@ namespace daldenia.PSResourceLib.Tests
 			}
 		}
 
+		/// <summary>A range over several years: a month typed in a middle year is taken in that year.</summary>
+		[Fact]
+		public void DateSelectTakesATypedMonthInTheCurrentYearOfALongRange()
+		{
+			var date = new PSDateSelectControl { Bounds = new Rectangle(10, 70, 400, 80), Font = Font12() };
+			date.SetDateRange(new DateTime(2019, 3, 1), new DateTime(2022, 5, 31));
+			date.Date = new DateTime(2020, 7, 15);
+			using (Show(date))
+			{
+				foreach (Keys key in new[] { Keys.Return, Keys.D8, Keys.Return }) Input.Press(date, key);
+				Assert.Equal(new DateTime(2020, 8, 15), date.Date);
+			}
+		}
+
 		/// <summary>After an edit, the arrows are gone: a click where the up arrow was changes nothing.</summary>
 		[Fact]
 		public void ZipCodeArrowsStepTheEditedDigitOnlyWhileEditing()
@@ -328,6 +349,12 @@ namespace daldenia.PSResourceLib.Tests
 			using (Show(bar, hdd))
 			{
 				Bitmap bmp = Paint(bar);
+				Assert.Equal(OnNrm, Rgb(bmp, 50, 10));
+				Assert.Equal(Well, Rgb(bmp, 150, 10));
+				// half of a range of tens of millions fills the same share
+				bar.Maximum = 50000000;
+				bar.Value = 25000000;
+				bmp = Paint(bar);
 				Assert.Equal(OnNrm, Rgb(bmp, 50, 10));
 				Assert.Equal(Well, Rgb(bmp, 150, 10));
 				Assert.Throws<ArgumentException>(() => bar.Step = 0);

@@ -303,7 +303,6 @@ namespace daldenia.PSResourceLib.Controls
             public int IndexOf(object item)
             {
                 int result = items_.IndexOf(item);
-                itemChanged();
                 return result;
             }
 
@@ -347,6 +346,7 @@ namespace daldenia.PSResourceLib.Controls
 
             public ColumnItem()
             {
+                objs_ = new object[0];
             }
 
             public ColumnItem(object[] objs)
@@ -651,7 +651,7 @@ namespace daldenia.PSResourceLib.Controls
                     Brush textBrush;
                     if (paintData.Selected)
                     {
-                        textBrush = this.itemTextBrush_[2];
+                        textBrush = this.itemTextBrush_[2] ?? this.itemTextBrush_[0];
                     }
                     else if (paintData.Hilite && this.itemTextBrush_[1] != null)
                     {

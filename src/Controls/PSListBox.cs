@@ -1041,7 +1041,7 @@ namespace daldenia.PSResourceLib.Controls
 
                 // Each item is clipped to the item area, so partly scrolled items stay out of the
                 // header and the padding.
-                g.Clip = new Region(Rectangle.Intersect(itemBounds_, itemBounds));
+                g.SetClip(Rectangle.Intersect(itemBounds_, itemBounds));
 
                 ItemPaintData itemPaintData = default(ItemPaintData);
                 itemPaintData.ListBox = this;
@@ -1058,6 +1058,7 @@ namespace daldenia.PSResourceLib.Controls
 
             // The clip is restored so the foreground pass draws unclipped.
             g.Clip = prevRegion;
+            prevRegion.Dispose();
 
             ForegroundPaintData frgndPaintData = default(ForegroundPaintData);
             frgndPaintData.ListBox = this;

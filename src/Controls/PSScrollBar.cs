@@ -140,7 +140,7 @@ namespace daldenia.PSResourceLib.Controls
 					maxVal_ = value;
 					// setValue clamps to Maximum - LargeChange, so the value can end below the new
 					// Maximum.
-					if (value_ > maxVal_) { this.setValue(maxVal_); }
+					if (value_ > maxVal_ - LargeChange) { this.setValue(maxVal_); }
 					else { Refresh(); }
 				}
 			}
@@ -214,10 +214,10 @@ namespace daldenia.PSResourceLib.Controls
 
 			//値変更バーをドラッグ中のとき
 			if (Capture && execMode_ == ScrollObjectType.Value) {
-				int size = this.directionSize();
+				int size = this.scrollAreaSize();
 
 				int valueSize = this.valueSize();
-				int newBarTop = this.dirPos(pos) - valueDragOffset_;//新しいつかみ位置バー位置取得
+				int newBarTop = this.dirPos(pos) - valueDragOffset_ - this.directionOffset();//新しいつかみ位置バー位置取得
 				//つかみ部分の長さがバー部分の最低を下回っているときはバーのドラッグ操作を可能にすると
 				//右の長さがバー長でなく最低バー長なのでバー長を超えて移動できてしまうので不可にしてる。
 				if (valueSize > minValueBarSize_) {

@@ -174,6 +174,49 @@ namespace daldenia.PSResourceLib.Tests
 			}
 		}
 
+		/// <summary>A skin without a selected-text brush (TestSkin's PlainList) draws the selected row in the normal colour.</summary>
+		[Fact]
+		public void ListBoxPaintsAnEmptyColumnItemAndTheSelectedRowWithTheNormalTextBrush()
+		{
+			var list = new PSListBox { Bounds = new Rectangle(10, 70, 300, 200), Font = Font12() };
+			try
+			{
+				PSResource.Initialize("TestSkin");
+				list.Resource = PSResource.Instance.GetControl("PlainList");
+			}
+			finally
+			{
+				PSResource.Initialize("Control");
+			}
+			list.Items.Add(new PSListBox.ColumnItem());
+			list.Items.Add(new PSListBox.ColumnItem(new object[] { "text" }));
+			using (Show(list))
+			{
+				list.Header = new PSHeader { Bounds = new Rectangle(0, 0, 300, 24), Column = new[] { new ColumnData { Text = "Name", Size = -1 } } };
+				list.SelectedItemIndex = 1;
+				Assert.InRange(Find(Paint(list), 0xFF0000).Y, list.GetItemBounds(1).Top, list.GetItemBounds(1).Bottom);
+			}
+		}
+
+		/// <summary>The shipped skin's scroll bar has a value margin of 2: its 100 pixel track is 104 long, the thumb 24.</summary>
+		[Fact]
+		public void ScrollBarThumbFollowsTheDragAndItsValueStaysInALoweredRange()
+		{
+			var bar = new PSVScrollBar { Bounds = new Rectangle(10, 70, 20, 104), Maximum = 100, LargeChange = 10 };
+			using (Show(bar))
+			{
+				// pressing the thumb at 10 and moving nowhere keeps the value; its end of travel is the last value
+				Input.Mouse(bar, 0x201, 5, 10);
+				Input.Mouse(bar, 0x200, 5, 10);
+				Assert.Equal(0, bar.Value);
+				Input.Mouse(bar, 0x200, 5, 86);
+				Assert.Equal(90, bar.Value);
+				Input.Mouse(bar, 0x202, 5, 86);
+				bar.Maximum = 95;
+				Assert.Equal(85, bar.Value);
+			}
+		}
+
 		[Fact]
 		public void ComboBoxOpensItsListAndTakesTheChosenItem()
 		{

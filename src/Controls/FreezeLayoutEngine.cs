@@ -186,13 +186,13 @@ namespace daldenia.PSResourceLib.Controls
 			if (sizeRatio <= 0F)
 				throw new ArgumentException();
 
-			// With nothing registered, the offset and ratio are not stored, so RatioOffset and
-			// SizeRatio keep their earlier values.
-			if (freezeObjects_ == null || freezeObjects_.Count == 0)
-				return;
-
+			// The offset and ratio are stored even with nothing registered, so elements added
+			// later and BaseBounds use them.
 			this.RatioOffset = offset;
 			this.curSizeRatio_ = sizeRatio;
+
+			if (freezeObjects_ == null || freezeObjects_.Count == 0)
+				return;
 
 			// Controls are moved together in one batch; when the owner's window is not yet created
 			// no batch is begun, but EndLocate is still called.

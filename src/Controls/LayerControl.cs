@@ -287,7 +287,7 @@ namespace daldenia.PSResourceLib.Controls
 				{
 					pressObj_.Press = false;
 					pressObj_ = null;
-					if (obj.Enabled)
+					if (obj.Enabled && obj.Bounds.Contains(arg.Location))
 					{
 						obj.RaiseClick();
 					}

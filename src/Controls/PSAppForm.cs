@@ -200,6 +200,12 @@ namespace daldenia.PSResourceLib.Controls
 			}
 		}
 
+		protected override void OnHandleDestroyed(EventArgs e)
+		{
+			Application.RemoveMessageFilter(this);
+			base.OnHandleDestroyed(e);
+		}
+
 		protected daldenia.PureSpace.Cooperator.WindowBoundsData WindowBoundsData
 		{
 			get {
@@ -1160,7 +1166,7 @@ namespace daldenia.PSResourceLib.Controls
 					this.ClientRectangle.Width - psMenu_.Width,
 					(this.ClientRectangle.Height - psMenu_.Height) / 2);
 				this.Controls.Add(psMenu_);
-				lastFocusCtrl_ = curView_.ActiveControl;
+				lastFocusCtrl_ = (curView_ != null) ? curView_.ActiveControl : null;
 				menuShowing_ = true;
 				psMenu_.Show();
 			}

@@ -161,6 +161,7 @@ namespace daldenia.PSResourceLib.Controls {
 			}
 			set {
 				psFont_ = value;
+				PSTools.SafeDispose(ref sizedFont_);
 				OnFontChanged(EventArgs.Empty);
 			}
 		}
@@ -242,7 +243,7 @@ namespace daldenia.PSResourceLib.Controls {
 				if (string.IsNullOrEmpty(ResourceName) && !string.IsNullOrEmpty(DefaultResourceName)) ResourceName = DefaultResourceName;
 				if (!string.IsNullOrEmpty(ResourceName)) {
 					Resource = PSResource.Instance.GetControl(ResourceName);
-					if (Resource == null) throw new System.ArgumentException();
+					if (resCtrl_ == null) throw new System.ArgumentException();
 				}
 			}
 		}
@@ -462,8 +463,8 @@ namespace daldenia.PSResourceLib.Controls {
 				if (!Freezed) return Font;
 				else {
 					if (sizedFont_ == null) {
-						// Built lazily from baseFontSize_ and dropped by SizeRatio when the ratio
-						// changes; stays null while Font is null.
+						// Built lazily from baseFontSize_ and dropped by SizeRatio and Font when the
+						// ratio or the font changes; stays null while Font is null.
 						if (Font != null) sizedFont_ = new PSFont(Font, baseFontSize_ * SizeRatio);
 					}
 					return sizedFont_;
@@ -696,7 +697,9 @@ namespace daldenia.PSResourceLib.Controls {
 				} else {
 					if (invokeUpdate == null)
 						invokeUpdate = () => Update();
-					Invoke(invokeUpdate);
+					// Not waited for: ForceRedraw holds paintLock_, which OnPaint on the UI thread
+					// takes too.
+					BeginInvoke(invokeUpdate);
 				}
 				return;
 			}
@@ -806,8 +809,8 @@ namespace daldenia.PSResourceLib.Controls {
 		/// フル画像生成
 		///</summary>
 		private void createFullImage(int cx, int cy) {
-			if (fullGraphics_ != null) fullGraphics_.Dispose();
-			if (fullImage_ != null) fullImage_.Dispose();
+			PSTools.SafeDispose(ref fullGraphics_);
+			PSTools.SafeDispose(ref fullImage_);
 
 			if (cx > 0 && cy > 0) {
 				// OpaqueFullImage

@@ -40,6 +40,10 @@ namespace daldenia.PSResourceLib.Controls {
 			if( disposing && (components != null) ) {
 				components.Dispose();
 			}
+			if( disposing ) {
+				PSTools.SafeDispose( ref bkgndImg_ );
+				PSTools.SafeDispose( ref titleFormat_ );
+			}
 			base.Dispose( disposing );
 		}
 

@@ -124,7 +124,8 @@ namespace daldenia.PSResourceLib.Controls
                 Rectangle rec = this.ClientRectangle;
 
                 Graphics g = e.Graphics;
-                g.FillRectangle(new SolidBrush(BackColor), rec);
+                using (Brush brush = new SolidBrush(BackColor))
+                    g.FillRectangle(brush, rec);
                 Pen pen = new Pen(System.Drawing.Color.FromArgb(0xFF, 0x60, 0x60, 0x60), 1.0f);
                 pen.DashStyle = DashStyle.Dash;
                 g.DrawRectangle(pen, new Rectangle(0, 0, rec.Width - 1, rec.Height - 1));
@@ -135,6 +136,7 @@ namespace daldenia.PSResourceLib.Controls
                 g.DrawLine(pen, rec.Right - offset.Right, 0, rec.Right - offset.Right, rec.Bottom);
                 g.DrawLine(pen, 0, offset.Top, rec.Right, offset.Top);
                 g.DrawLine(pen, 0, rec.Bottom - offset.Bottom, rec.Right, rec.Bottom - offset.Bottom);
+                pen.Dispose();
             }
 
         }
@@ -293,7 +295,7 @@ namespace daldenia.PSResourceLib.Controls
             {
                 tableAligns_ = new Dictionary<Control, ControlAlignment>();
             }
-            else if (controlAlignment != ControlAlignment.None && tableAligns_.ContainsValue(controlAlignment))
+            else if (controlAlignment != ControlAlignment.None && tableAligns_.ContainsValue(controlAlignment) && GetTablePosition(ctrl) != controlAlignment)
             {
                 throw new Exception(String.Format("ControlAlignment.{0} already used", controlAlignment.ToString()));
             }
@@ -340,7 +342,7 @@ namespace daldenia.PSResourceLib.Controls
                 controlMargin_.Add(ctrl, margin.Multiply(1.0f / SizeRatio));
                 updateAlignedLayout(ctrl);
             }
-            else if (controlMargin_[ctrl] != margin)
+            else if (controlMargin_[ctrl] != margin.Multiply(1.0f / SizeRatio))
             {
                 // 相対座標から論理座標に
                 controlMargin_[ctrl] = margin.Multiply(1.0f / SizeRatio);

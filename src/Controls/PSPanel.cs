@@ -197,7 +197,7 @@ namespace daldenia.PSResourceLib.Controls {
 			// In the designer, true is returned even without a background image, so callers skip
 			// their own background.
 			if(PSDebug.IsDesignMode) {
-				g.FillRectangle(new SolidBrush(BackColor), rec);
+				using(Brush brush = new SolidBrush(BackColor)) g.FillRectangle(brush, rec);
 				return true;
 			}
 			if(BackgroundImage == null) return false;

@@ -164,6 +164,8 @@ namespace daldenia.PSResourceLib.Controls
 					writeRequest_ = null;
 				}
 				if ( writeQueue_ != null ) {
+					// Lines the writer thread had not reached yet are written before the file closes.
+					while ( writeQueue_.Count > 0 ) outStrm_.Write( writeQueue_.Dequeue() );
 					writeQueue_.Clear();
 					writeQueue_ = null;
 				}
@@ -183,8 +185,9 @@ namespace daldenia.PSResourceLib.Controls
 		[Conditional("DEBUG")]
 		public static void Log(IntPtr handle, params string[] msgs)
 		{
-			// Logging is dropped unless BeginLog has started the writer thread.
-			if ( writeThread_ != null ) {
+			// Logging is dropped unless the writer thread started by BeginLog still runs; a failed
+			// write ends it.
+			if ( writeThread_ != null && writeThread_.IsAlive ) {
 				// Each line is the handle in 8 hex digits, then the millisecond time, then each
 				// message, separated by tabs.
 				string strout = string.Format("{0:X8}\t{1:D}",

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 using daldenia.PSResourceLib.Controls;
@@ -26,7 +27,33 @@ namespace daldenia.PSResourceLib.Tests
 				Assert.InRange(g.MeasureString("Sample text 123", ctrl.SizedFont).Width / baseWidth, 1.8, 2.2);
 				ctrl.SizeRatio = 3;
 				Assert.InRange(g.MeasureString("Sample text 123", ctrl.SizedFont).Width / baseWidth, 2.7, 3.3);
+				ctrl.BaseFontSize = 10;
+				Assert.InRange(g.MeasureString("Sample text 123", ctrl.SizedFont).Width / baseWidth, 5.4, 6.6);
 			}
+		}
+
+		[Fact]
+		public void FrozenControlStillPaintsAfterItsBaseBoundsHadNoWidth()
+		{
+			Skin.Load();
+			using (var ctrl = new PlainControl { Bounds = new Rectangle(0, 0, 20, 10) })
+			using (var bmp = new Bitmap(20, 10))
+			using (var g = Graphics.FromImage(bmp))
+			{
+				ctrl.Freeze(2);
+				ctrl.BaseBounds = new Rectangle(0, 0, 0, 5);
+				g.Clear(Color.Magenta);
+				ctrl.OnPaintFace(g);
+				Assert.NotEqual(Color.Magenta.ToArgb(), bmp.GetPixel(5, 5).ToArgb());
+			}
+		}
+
+		[Fact]
+		public void UnknownResourceNameThrowsArgumentException()
+		{
+			Skin.Load();
+			using (var ctrl = new PlainControl { ResourceName = "Dialog/noSuchPart" })
+				Assert.Throws<ArgumentException>(() => ctrl.Resource);
 		}
 
 		[Fact]
@@ -38,6 +65,7 @@ namespace daldenia.PSResourceLib.Tests
 				panel.Controls.Add(child);
 				panel.InnerMapOffset = new Padding(30, 20, 30, 20);
 				panel.SetTablePosition(child, ControlAlignment.MiddleCenter);
+				panel.SetTablePosition(child, ControlAlignment.MiddleCenter); // its own cell again: no change
 				panel.SetAlignmentMargin(child, new Padding(10));
 				Assert.Equal(new Rectangle(40, 30, 220, 140), child.Bounds);
 

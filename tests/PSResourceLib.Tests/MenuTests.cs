@@ -57,6 +57,19 @@ namespace daldenia.PSResourceLib.Tests
 		}
 
 		[Fact]
+		public void MenuShownBeforeAnyViewClosesAgain()
+		{
+			Skin.Load();
+			using (var form = new MenuForm())
+			{
+				form.ShowMenu(items(null));
+				Assert.Single(form.Panels);
+				form.CloseMenu();
+				Assert.Empty(form.Panels);
+			}
+		}
+
+		[Fact]
 		public void SubMenuOpensOnItsItemAndLeftClosesOnlyIt()
 		{
 			Skin.Load();

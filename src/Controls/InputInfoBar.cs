@@ -423,7 +423,7 @@ namespace daldenia.PSResourceLib.Controls
 				if ( rc.Width > 0 ) {
 					// Clip is widened by the highlight margin so the highlight image around an
 					// item is not cut off.
-					g.Clip = new Region(rc.AddMargin(Padding.Empty - hiliteMargin_));
+					g.SetClip(rc.AddMargin(Padding.Empty - hiliteMargin_));
 
 					Rectangle rc2 = allRect;
 					rc2.X = rc.X;
@@ -443,7 +443,7 @@ namespace daldenia.PSResourceLib.Controls
 				// overlap.
 				rc.Width = Math.Min(areaSizeByAlign[1], Width/2);
 
-				g.Clip = new Region(rc.AddMargin(Padding.Empty - hiliteMargin_));
+				g.SetClip(rc.AddMargin(Padding.Empty - hiliteMargin_));
 
 				drawAligns(g, rc, infoSizeByAlign[1], 0, InputInfoDataAlign.Left);
 			}
@@ -455,13 +455,14 @@ namespace daldenia.PSResourceLib.Controls
 				rc.X = rc.Right - areaSizeByAlign[2];
 				rc.Width = Math.Min(areaSizeByAlign[2], Width/2);
 
-				g.Clip = new Region(rc.AddMargin(Padding.Empty - hiliteMargin_));
+				g.SetClip(rc.AddMargin(Padding.Empty - hiliteMargin_));
 
 				drawAligns(g, rc, infoSizeByAlign[2], 0, InputInfoDataAlign.Right);
 			}
 			#endregion
 			// Restores the caller's clip after the last side region was set.
 			g.Clip = clip;
+			clip.Dispose();
 		}
 
 		struct RCKeyMapData

@@ -142,6 +142,7 @@ namespace daldenia.PSResourceLib.Controls {
 							// drawing in the same paint.
 							g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 							g.DrawString( text_, (Font)font_, textBrush_, res_.Bounds, sf );
+							sf.Dispose();
 						}
 					}
 				}

@@ -31,14 +31,15 @@ namespace daldenia.PSResourceLib.Controls {
 		/// </summary>
 		protected void SetButtons( ResControl ctrl ) {
 			if( baseCtrl_ != ctrl ) {
-				baseCtrl_ = ctrl;
-				bkgndImg_ = baseCtrl_.GetImage( "bkgnd" );
+				ImageElement bkgnd = ctrl.GetImage( "bkgnd" );
 				List<ButtonData> l = new List<ButtonData>();
-				foreach( ResControl r in baseCtrl_.GetSubControls() ) {
+				foreach( ResControl r in ctrl.GetSubControls() ) {
 					l.Add( new ButtonData( this, r ) );
 				}
-				// The list is replaced whole after it is built, so a failure while building a
-				// button leaves the old list in place.
+				// The control, background and list are replaced after the list is built, so a
+				// failure while building a button leaves the old ones in place.
+				baseCtrl_ = ctrl;
+				bkgndImg_ = bkgnd;
 				buttons_ = l;
 				// The control takes the size of the resource bounds, so button bounds are read in
 				// client coordinates.
@@ -100,7 +101,9 @@ namespace daldenia.PSResourceLib.Controls {
 		public bool SetButtonEnable( string id, bool ena, bool refresh ) {
 			foreach( ButtonData bd in buttons_ ) {
 				if( bd.ID == id ) {
-					if( bd.Enabled != ena ) {
+					// While the group is disabled every button reads disabled, so the flag is
+					// stored whatever it reads.
+					if( bd.Enabled != ena || !Enabled ) {
 						bd.Enabled = ena;
 						if( refresh ) { Refresh(); }
 						return true;

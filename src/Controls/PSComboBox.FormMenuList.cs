@@ -68,14 +68,14 @@ namespace daldenia.PSResourceLib.Controls
                     ( itemHeight * Math.Min(owner.Items.Count, MaxVisibleItems) 
                     + innerMargin.Vertical) * owner.SizeRatio));
 
-                Size screenSize = Screen.PrimaryScreen.Bounds.Size;
+                Rectangle screenRec = Screen.FromControl(owner).WorkingArea;
                 Point pt = owner.PointToScreen(new Point(0, 0));
 
                 Rectangle rc1;
                 rc1 = new Rectangle();
                 
-                int upSpace = pt.Y;
-                int lowSpace = screenSize.Height - (pt.Y + owner.Height);
+                int upSpace = pt.Y - screenRec.Top;
+                int lowSpace = screenRec.Bottom - (pt.Y + owner.Height);
                 // Opens upward only when the list does not fit below and there is more room above;
                 // either way the height is cut to the available space.
                 if (listHeight > lowSpace && upSpace > lowSpace)

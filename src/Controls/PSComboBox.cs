@@ -418,7 +418,7 @@ namespace daldenia.PSResourceLib.Controls
         /// </summary>
         private void showList()
         {
-            if (Items.Count > 0)
+            if (Items.Count > 0 && SizedFont != null)
             {
                 // Pressed state is drawn before the list window opens; menuClosed clears it.
                 press_ = true;
@@ -570,7 +570,7 @@ namespace daldenia.PSResourceLib.Controls
                     rc.X = rc.Y = 0;
                     // The highlight is drawn in item-local coordinates, so the origin is reset to
                     // 0,0.
-                    e.Graphics.FillRectangle(new SolidBrush(SystemColors.MenuHighlight), rc);
+                    e.Graphics.FillRectangle(SystemBrushes.MenuHighlight, rc);
                 }
             }
 
@@ -581,7 +581,10 @@ namespace daldenia.PSResourceLib.Controls
             {
                 Graphics g = e.Graphics;
                 g.TextRenderingHint = TextRenderingHint.AntiAlias;
-                g.DrawString(e.Text, e.TextFont, new SolidBrush(e.TextColor), e.TextRectangle, strFmt_);
+                using (Brush brush = new SolidBrush(e.TextColor))
+                {
+                    g.DrawString(e.Text, e.TextFont, brush, e.TextRectangle, strFmt_);
+                }
             }
         }
     }

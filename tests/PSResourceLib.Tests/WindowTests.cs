@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using daldenia.PSResourceLib.Controls;
 using Xunit;
@@ -29,6 +30,27 @@ namespace daldenia.PSResourceLib.Tests
 			Assert.Equal(FormBorderStyle.None, form.FormBorderStyle);
 			form.Close();
 			Assert.True(form.IsDisposed);
+		}
+
+		/// <summary>Back locked while the window is disabled, as under a modal dialog: the view-move bar's back
+		/// button (4,4 in the skin) still paints disabled once the window is enabled again.</summary>
+		[Fact]
+		public void CommandLockedWhileTheWindowIsDisabledKeepsItsBarButtonDisabled()
+		{
+			Skin.Load();
+			using (var form = new MainForm())
+			{
+				form.Show();
+				Control bar = form.Controls.Cast<Control>().Single(c => c.Name == "ViewMoveBox");
+				form.Enabled = false;
+				form.SetCommandEnable(PSCommands.Back, false);
+				form.Enabled = true;
+				using (var bmp = new Bitmap(bar.Width, bar.Height))
+				{
+					bar.DrawToBitmap(bmp, new Rectangle(Point.Empty, bar.Size));
+					Assert.Equal(0x646464, bmp.GetPixel(10, 10).ToArgb() & 0xFFFFFF);
+				}
+			}
 		}
 
 		[Fact]

@@ -52,10 +52,9 @@ namespace daldenia.PSResourceLib.Controls
 				scrollTimer_.Dispose();
 				scrollTimer_ = null;
 			}
-			if (disposing && strFmt_ != null)
+			if (disposing)
 			{
-				strFmt_.Dispose();
-				strFmt_ = null;
+				PSTools.SafeDispose(ref strFmt_);
 			}
 			base.Dispose(disposing);
 		}
@@ -384,10 +383,7 @@ namespace daldenia.PSResourceLib.Controls
 			}
 			format.Trimming = StringTrimming.None;
 			GraphicsLib.SetTextAlignFormat(format, this.TextAlign);
-			if (strFmt_ != null)
-			{
-				strFmt_.Dispose();
-			}
+			PSTools.SafeDispose(ref strFmt_);
 			strFmt_ = format;
 		}
 	}

@@ -335,7 +335,7 @@ namespace daldenia.PSResourceLib.Controls
 					int wp = m.WParam.ToInt32() & 0xff;
 					cmdParser_.ProcessInput(wp, m.LParam);
 					return;
-				case (int)WinAPI.WM_SYSCOMMAND:
+				case WinAPI.WM_SYSCOMMAND:
 					if (wmSysCommand(ref m)) {
 						return;		// don't send to default window proc
 					}
@@ -1204,7 +1204,7 @@ namespace daldenia.PSResourceLib.Controls
 						// px, so minimized sizes do not shrink the scale.
 						ratio = instance_.LastClientSize.Width / 1920f;
 					} else {
-						ratio = (float)Screen.PrimaryScreen.Bounds.Width / 1920f;
+						ratio = Screen.PrimaryScreen.Bounds.Width / 1920f;
 					}
 				} catch (Exception) {
 					ratio = 1.0f;

@@ -401,12 +401,12 @@ namespace daldenia.PSResourceLib.Controls {
 				// otherwise it falls through to the default handling.
 				if( ActiveForm != this ) break;
 				// Only the low byte of wParam is passed on as the key code.
-				int key = (int)( m.WParam.ToInt32() & 0xff );
+				int key = m.WParam.ToInt32() & 0xff;
 				cmdParser_.ProcessInput( key, m.LParam );
 				return;
 
 			// タイトルバーのダブルクリックを無効化
-			case (int)WinAPI.WM_NCLBUTTONDBLCLK:
+			case WinAPI.WM_NCLBUTTONDBLCLK:
 				// With no maximize box the double-click is swallowed, so the borderless dialog
 				// cannot be maximized.
 				if( !this.MaximizeBox ) {
@@ -414,7 +414,7 @@ namespace daldenia.PSResourceLib.Controls {
 				}
 				break;
 
-			case (int)WinAPI.WM_APPCOMMAND:
+			case WinAPI.WM_APPCOMMAND:
 				// AppCommandを横取り
 				if( ActiveForm == this ) {
 					// Bits 16 to 27 of lParam hold the app command; the mask 0xfff drops the
@@ -428,8 +428,8 @@ namespace daldenia.PSResourceLib.Controls {
 			base.WndProc( ref m );
 
 			// ドラッグ移動補正
-			if( m.Msg == (int)WinAPI.WM_NCHITTEST && m.Result == (IntPtr)WinAPI.HTCLIENT ) {
-				m.Result = (IntPtr)WinAPI.HTCAPTION;
+			if( m.Msg == WinAPI.WM_NCHITTEST && m.Result == WinAPI.HTCLIENT ) {
+				m.Result = WinAPI.HTCAPTION;
 			}
 		}
 
@@ -548,7 +548,7 @@ namespace daldenia.PSResourceLib.Controls {
 			if( !PSDebug.IsDesignMode && Freezed ) {
 				// Example: base width 284, current width 568 gives ratio 2, which doubles the
 				// frame margins and the title font size.
-				float sizeRatio = (float)Width / (float)BaseBounds.Width;		// 比率
+				float sizeRatio = (float)Width / BaseBounds.Width;		// 比率
 
 				// フレーム画像にあわせて拡大画像を生成
 				if( dialogFrameImg_ != null ) {

@@ -512,7 +512,6 @@ namespace daldenia.PSResourceLib.Controls
 		private bool wmWindowPosChanging(IntPtr p)
 		{
 			WinAPI.WINDOWPOS wp = (WinAPI.WINDOWPOS)Marshal.PtrToStructure(p, typeof(WinAPI.WINDOWPOS));
-			Size sc = Screen.PrimaryScreen.Bounds.Size;
 			Rectangle rec = new Rectangle(wp.X, wp.Y, wp.Width, wp.Height);
 			// Every position change is forced through the same ratio rule as an interactive drag,
 			// using the bottom edge so width follows height.

@@ -307,11 +307,10 @@ namespace daldenia.PSResourceLib.Controls {
 		/// <param name="e"></param>
 		private void PSDialog_Load( object sender, EventArgs e ) {
 			// コマンドパーサー
-			PSCommandHandler handler = null;
 			if( !this.DesignMode ) {
 				// The parser exists only outside design mode; ProcessCmdKey and WndProc use it
 				// without a null check.
-				cmdParser_ = new CommandParser( false, this, handler ?? new PSCommandHandler( cmd => RaiseCommand( cmd ) ) );
+				cmdParser_ = new CommandParser( false, this, new PSCommandHandler( cmd => RaiseCommand( cmd ) ) );
 			}
 
 			// Load and FormClosed use the same flag, so every DialogShown call gets a matching

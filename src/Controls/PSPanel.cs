@@ -205,10 +205,9 @@ namespace daldenia.PSResourceLib.Controls {
 			// drawing into a child's area. Example: a child at (10,20) draws from (-10,-20).
 			rec.X = -rec.X;
 			rec.Y = -rec.Y;
-			Rectangle clip = ClientRectangle;
 			// Width and height always come from this panel's client area, whatever size was passed
 			// in.
-			rec.Width = clip.Width;
+			rec.Width = ClientRectangle.Width;
 			rec.Height = ClientRectangle.Height;
 			GraphicsLib.DrawImage(g, rec, BackgroundImage);
 

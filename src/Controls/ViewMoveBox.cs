@@ -65,16 +65,16 @@ namespace daldenia.PSResourceLib.Controls {
             }
         }
         public bool GetButtonEnable( ViewMoveCommands cmd ) {
-            return GetButtonEnable( resizeCommandToControlName( cmd ) );
+            return GetButtonEnable( viewMoveCommandToControlName( cmd ) );
         }
         public void SetButtonEnable( ViewMoveCommands cmd, bool ena ) {
-            SetButtonEnable( resizeCommandToControlName( cmd ), ena );
+            SetButtonEnable( viewMoveCommandToControlName( cmd ), ena );
         }
         /// <summary>
         /// These IDs must match those in OnButtonClicked. Any other command throws
         /// ArgumentException.
         /// </summary>
-        private string resizeCommandToControlName( ViewMoveCommands cmd ) {
+        private string viewMoveCommandToControlName( ViewMoveCommands cmd ) {
             switch ( cmd ) {
                 case ViewMoveCommands.Back: return "backView";
                 case ViewMoveCommands.GotoMenu: return "gotoMenu";

@@ -182,7 +182,7 @@ namespace daldenia.PSResourceLib.Controls
 				maxSize.Width = Math.Max(maxSize.Width, obj.Width);
 				maxSize.Height = Math.Max(maxSize.Height, obj.Height);
 			}
-			int paint = 0;
+			int offset = 0;
 			int pos;
 			for (int i = 0; i < objects_.Count; ++i)
 			{
@@ -196,7 +196,7 @@ namespace daldenia.PSResourceLib.Controls
 					case LayerControlLayoutAlign.Far: pos = maxSize.Width - size.Width; break;
 					default: throw new ArgumentException();
 					}
-					objects_[i].Bounds = new Rectangle(pos, paint, size.Width, size.Height);
+					objects_[i].Bounds = new Rectangle(pos, offset, size.Width, size.Height);
 				}
 				else
 				{
@@ -207,11 +207,11 @@ namespace daldenia.PSResourceLib.Controls
 					case LayerControlLayoutAlign.Far: pos = maxSize.Height - size.Height; break;
 					default: throw new ArgumentException();
 					}
-					objects_[i].Bounds = new Rectangle(paint, pos, size.Width, size.Height);
+					objects_[i].Bounds = new Rectangle(offset, pos, size.Width, size.Height);
 				}
-				paint += vert ? size.Height : size.Width;
+				offset += vert ? size.Height : size.Width;
 			}
-			return vert ? new Size(maxSize.Width, paint) : new Size(paint, maxSize.Height);
+			return vert ? new Size(maxSize.Width, offset) : new Size(offset, maxSize.Height);
 		}
 
 

@@ -10,7 +10,7 @@ namespace daldenia.PSResourceLib.Controls {
 		/// <summary>
 		/// これから去って行くコントロール
 		/// </summary>
-		public Control	OldFocusCurrent;
+		public Control	OldFocusControl;
 
 		/// <summary>
 		/// これからフォーカスされるコントロール
@@ -23,7 +23,7 @@ namespace daldenia.PSResourceLib.Controls {
 		/// <param name="oldFocus">これから去って行くコントロール</param>
 		/// <param name="newFocus">これからフォーカスがあたるコントロール</param>
 		internal FocusSelectResult(Control oldFocus, Control newFocus) {
-			OldFocusCurrent	= oldFocus;
+			OldFocusControl	= oldFocus;
 			NewFocusControl	= newFocus;
 		}
 	}

@@ -501,7 +501,7 @@ namespace daldenia.PSResourceLib.Controls {
 				if( ret.NewFocusControl != null ) {
 					// Subclasses can veto the move by returning true; focus then stays where it
 					// was.
-					if( !FocusControlChanging( ret.OldFocusCurrent, ret.NewFocusControl ) ) {
+					if( !FocusControlChanging( ret.OldFocusControl, ret.NewFocusControl ) ) {
 						ret.NewFocusControl.Focus();
 					}
 				}

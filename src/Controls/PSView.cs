@@ -224,7 +224,7 @@ namespace daldenia.PSResourceLib.Controls
             {
                 if (res.NewFocusControl != null)
                 {
-                    if (this.FocusControlChanging(res.OldFocusCurrent, res.NewFocusControl) == false)
+                    if (this.FocusControlChanging(res.OldFocusControl, res.NewFocusControl) == false)
                     {
                         res.NewFocusControl.Focus();
                     }

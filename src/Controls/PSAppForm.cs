@@ -763,23 +763,23 @@ namespace daldenia.PSResourceLib.Controls
 		/// their calls. Enabling with no outstanding lock throws. Returns whether the command is
 		/// now enabled.
 		/// </summary>
-		private bool addCommandLockCount(PSCommands cmd, bool bl)
+		private bool addCommandLockCount(PSCommands cmd, bool enable)
 		{
 			if (cmdLockCount_.ContainsKey(cmd)) {
-				if (bl && cmdLockCount_[cmd] == 0) {
+				if (enable && cmdLockCount_[cmd] == 0) {
 					throw new InvalidOperationException("SetCommandEnable " + cmd.ToString() + " lock count is zero");
 				}
-				cmdLockCount_[cmd] += (bl ? -1 : 1);
+				cmdLockCount_[cmd] += (enable ? -1 : 1);
 			} else {
-				if (bl) {
+				if (enable) {
 					throw new InvalidOperationException("SetCommandEnable " + cmd.ToString() + " lock count is zero");
 				}
 				cmdLockCount_.Add(cmd, 1);
 			}
 			// The change callback fires only on the 0 to 1 and 1 to 0 transitions, not on deeper
 			// nesting.
-			if (bl && cmdLockCount_[cmd] == 0 ||
-				!bl && cmdLockCount_[cmd] == 1) {
+			if (enable && cmdLockCount_[cmd] == 0 ||
+				!enable && cmdLockCount_[cmd] == 1) {
 				OnCommandEnableChanged(cmd);
 			}
 			return cmdLockCount_[cmd] == 0;

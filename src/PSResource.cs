@@ -114,8 +114,6 @@ namespace daldenia.PSResourceLib
         #region インスタンス初期化/静的リファレンス
         public static void Initialize(string resName)
         {
-            System.Diagnostics.Stopwatch stp = new System.Diagnostics.Stopwatch();
-            stp.Start();
             PSResource target = new PSResource();
 
             IResourceLoader loader;
@@ -139,8 +137,6 @@ namespace daldenia.PSResourceLib
             {
                 loader.Dispose();
             }
-
-            stp.Stop();
 
             // The instance is published only after loading finishes, so Initialized stays false if
             // loading throws.
@@ -342,7 +338,6 @@ namespace daldenia.PSResourceLib
         public void AttachObjects(object target)
         {
             Type t = target.GetType();
-            var nt = t.GetNestedTypes(BindingFlags.Public);
             foreach (var it in t.GetFields())
             {
                 object obj = it.GetValue(target);
@@ -363,7 +358,6 @@ namespace daldenia.PSResourceLib
         private void attachControlObject(object target, ResControl rc)
         {
             Type t = target.GetType();
-            var nt = t.GetNestedTypes();
             foreach (var it in t.GetFields())
             {
                 // Only a field named ResControl receives the control itself, and only a Rectangle
@@ -396,7 +390,6 @@ namespace daldenia.PSResourceLib
                 }
                 else
                 {
-                    bool f = false;
                     // Other fields whose types appear in propertyTypes are filled from the
                     // property of the same name. Fields of any other type are left as they are.
                     foreach (var type in propertyTypes)
@@ -404,7 +397,6 @@ namespace daldenia.PSResourceLib
                         if (it.FieldType == type)
                         {
                             it.SetValue(target, rc.Props.GetProperty(it.Name));
-                            f = true;
                             break;
                         }
                     }

@@ -321,7 +321,7 @@ namespace daldenia.PSResourceLib
                 if (title != null)
                 {
                     title_ = title;
-                    titleSize = GraphicsLib.CeilSize(g.MeasureString(title, (Font)titleFont_, msgAreaMaxWidth));
+                    titleSize = GraphicsLib.CeilSize(g.MeasureString(title, titleFont_, msgAreaMaxWidth));
                 }
                 else
                 {
@@ -332,7 +332,7 @@ namespace daldenia.PSResourceLib
                 if (msg != null)
                 {
                     msg_ = msg;
-                    msgSize = GraphicsLib.CeilSize(g.MeasureString(msg, (Font)msgFont_, msgAreaMaxWidth));
+                    msgSize = GraphicsLib.CeilSize(g.MeasureString(msg, msgFont_, msgAreaMaxWidth));
                 }
                 else
                 {
@@ -822,7 +822,7 @@ namespace daldenia.PSResourceLib
 
             if (!string.IsNullOrEmpty(title_))
             {
-                g.DrawString(title_, (Font)titleFont_, titleBrush_, titleRec_, titleStrFmt_);
+                g.DrawString(title_, titleFont_, titleBrush_, titleRec_, titleStrFmt_);
             }
 
 
@@ -832,7 +832,7 @@ namespace daldenia.PSResourceLib
             }
             if(!string.IsNullOrEmpty(msg_))
             {
-                g.DrawString(msg_, (Font)msgFont_, msgBrush_, msgRec_, msgStrFmt_);
+                g.DrawString(msg_, msgFont_, msgBrush_, msgRec_, msgStrFmt_);
             }
         }
 

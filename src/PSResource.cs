@@ -196,14 +196,14 @@ namespace daldenia.PSResourceLib
             if (wx > wy)
             {
                 srec.Width = bkgndImg.Width;
-                srec.Height = (int)(bkgndImg.Height * (float)wy / (float)wx);
+                srec.Height = (int)(bkgndImg.Height * wy / wx);
                 srec.X = 0;
                 srec.Y = (bkgndImg.Height - srec.Height) / 2;
 
             }
             else
             {
-                srec.Width = (int)(bkgndImg.Width * (float)wx / (float)wy);
+                srec.Width = (int)(bkgndImg.Width * wx / wy);
                 srec.Height = bkgndImg.Height;
                 srec.X = (bkgndImg.Width - srec.Width) / 2;
                 srec.Y = 0;
@@ -247,14 +247,14 @@ namespace daldenia.PSResourceLib
                 if (wx > wy)
                 {
                     srec.Width = bkgndImg.Width;
-                    srec.Height = (int)(bkgndImg.Height * (float)wy / (float)wx);
+                    srec.Height = (int)(bkgndImg.Height * wy / wx);
                     srec.X = 0;
                     srec.Y = (bkgndImg.Height - srec.Height) / 2;
 
                 }
                 else
                 {
-                    srec.Width = (int)(bkgndImg.Width * (float)wx / (float)wy);
+                    srec.Width = (int)(bkgndImg.Width * wx / wy);
                     srec.Height = bkgndImg.Height;
                     srec.X = (bkgndImg.Width - srec.Width) / 2;
                     srec.Y = 0;

@@ -105,33 +105,33 @@ namespace daldenia.PSResourceLib
 					return;
 				}
 
-				string mark1 = "<[";
-				string mark2 = "]>";
+				string openMark = "<[";
+				string closeMark = "]>";
 				while (lineText.Length > 0) {
-					int p;
+					int closePos;
 					// A tag needs both "<[" at the start and a later "]>"; without the closing
 					// mark the text falls through and is drawn as plain text.
-					if (lineText.StartsWith(mark1) && ((p = lineText.IndexOf(mark2)) != -1)) {
-						// The key is the text between the marks, e.g. "<[img_btn]>rest" gives p =
+					if (lineText.StartsWith(openMark) && ((closePos = lineText.IndexOf(closeMark)) != -1)) {
+						// The key is the text between the marks, e.g. "<[img_btn]>rest" gives closePos =
 						// 9 and key "img_btn".
-						string key = lineText.Substring(2, p - 2);
+						string key = lineText.Substring(2, closePos - 2);
 						if (PSResource.Instance.HasImage(key)) {
 							textData_.Add(new TextData(new ImagePaintObject(PSResource.Instance.GetImage(key))));
 						}
 						else {
 							// An unknown image key is drawn literally, marks included, so a
 							// misspelled tag stays visible.
-							textData_.Add(new TextData(new TextPaintObject(mark1 + key + mark2)));
+							textData_.Add(new TextData(new TextPaintObject(openMark + key + closeMark)));
 						}
-						lineText = lineText.Substring((p + mark2.Length));
+						lineText = lineText.Substring((closePos + closeMark.Length));
 					}
 					else {
-						int p2;
+						int runEnd;
 						// The search starts at index 1 so a leading "<[" with no closing "]>" does
 						// not produce an empty run and loop forever.
-						if ((p2 = lineText.IndexOf(mark1, 1)) == -1) { p2 = lineText.Length; }
-						textData_.Add(new TextData(new TextPaintObject(lineText.Substring(0, p2))));
-						lineText = lineText.Substring(p2);
+						if ((runEnd = lineText.IndexOf(openMark, 1)) == -1) { runEnd = lineText.Length; }
+						textData_.Add(new TextData(new TextPaintObject(lineText.Substring(0, runEnd))));
+						lineText = lineText.Substring(runEnd);
 					}
 				}
 

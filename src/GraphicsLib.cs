@@ -177,7 +177,7 @@ namespace daldenia.PSResourceLib
             {
                 if (ctrl.Font != null)
                 {
-                    Color col2 = Color.FromArgb(0xd0, 0xd0, 0xd0);
+                    Color textCol = Color.FromArgb(0xd0, 0xd0, 0xd0);
                     string txt = ctrl.Text;
                     if (string.IsNullOrEmpty(txt))
                     {
@@ -185,7 +185,7 @@ namespace daldenia.PSResourceLib
                         // at design time.
                         txt = Resources.ControlTestText;
                     }
-                    using (Brush brush = new SolidBrush(col2))
+                    using (Brush brush = new SolidBrush(textCol))
                     {
                         g.DrawString(txt, ctrl.Font, brush, r);
                     }

@@ -50,10 +50,10 @@ namespace daldenia.PSResourceLib
         public ImageElement[] GetImages(string[] names, bool throwOnNotFound)
         {
             List<ImageElement> imgs = new List<ImageElement>(names.Length);
-            ImageElement i;
+            ImageElement ie;
             foreach(string name in names)
             {
-                if ((i = TryGetImage(name)) != null) imgs.Add(i);
+                if ((ie = TryGetImage(name)) != null) imgs.Add(ie);
                 else
                 {
                     if (throwOnNotFound) throw new ResourceException("image '{0}' not founded in '{1}'", name, this.ID); 

@@ -67,12 +67,12 @@ namespace daldenia.PSResourceLib.Loader
 					name = pair.Key.Replace('\\', '_');
 					rw.AddResource(name, pair.Value);
 				}
-				foreach (string path_ in loadedDocuments_)
+				foreach (string docPath in loadedDocuments_)
 				{
-					using (StreamReader r = new StreamReader(Path.Combine(diskLoader_.RootDirectory, path_)))
+					using (StreamReader r = new StreamReader(Path.Combine(diskLoader_.RootDirectory, docPath)))
 					{
-						string name_ = path_.Replace('\\', '_');
-						rw.AddResource(name_, r.ReadToEnd());
+						string docName = docPath.Replace('\\', '_');
+						rw.AddResource(docName, r.ReadToEnd());
 					}
 				}
 				rw.Close();

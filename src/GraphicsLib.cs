@@ -19,7 +19,7 @@ namespace daldenia.PSResourceLib
         /// <param name="parentBounds">親Bound内の座標</param>
         /// <param name="ctrlBounds">位置決定するControlのBound</param>
         /// <param name="offset">相対オフセットが正の場合、LeftとTop基準の位置が計算されます。
-        /// 相対オフセットが0の場合,RightとBottom基準の位置が計算されます。</param>
+        /// 相対オフセットが負の場合,RightとBottom基準の位置が計算されます。</param>
         /// <returns>計算された座標</returns>
         public static Point CalcControlPosition(Rectangle parentBounds, Rectangle ctrlBounds, Point offset)
         {

@@ -68,8 +68,7 @@ namespace daldenia.PSResourceLib
     }
 
     /// <summary>
-    /// Order is Left, Top, Right, Bottom, unlike the Padding constructor taking four sides in the
-    /// same order only by coincidence of naming.
+    /// Order is Left, Top, Right, Bottom, the same as the Padding constructor's.
     /// </summary>
     public static Padding ParseMargin(string v)
     {

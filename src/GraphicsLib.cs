@@ -19,7 +19,7 @@ namespace daldenia.PSResourceLib
         /// <param name="parentBounds">親Bound内の座標</param>
         /// <param name="ctrlBounds">位置決定するControlのBound</param>
         /// <param name="offset">相対オフセットが正の場合、LeftとTop基準の位置が計算されます。
-        /// 相対オフセットが0の場合,RightとBottom基準の位置が計算されます。</param>
+        /// 相対オフセットが負の場合,RightとBottom基準の位置が計算されます。</param>
         /// <returns>計算された座標</returns>
         public static Point CalcControlPosition(Rectangle parentBounds, Rectangle ctrlBounds, Point offset)
         {
@@ -177,7 +177,7 @@ namespace daldenia.PSResourceLib
             {
                 if (ctrl.Font != null)
                 {
-                    Color col2 = Color.FromArgb(0xd0, 0xd0, 0xd0);
+                    Color textCol = Color.FromArgb(0xd0, 0xd0, 0xd0);
                     string txt = ctrl.Text;
                     if (string.IsNullOrEmpty(txt))
                     {
@@ -185,7 +185,7 @@ namespace daldenia.PSResourceLib
                         // at design time.
                         txt = Resources.ControlTestText;
                     }
-                    using (Brush brush = new SolidBrush(col2))
+                    using (Brush brush = new SolidBrush(textCol))
                     {
                         g.DrawString(txt, ctrl.Font, brush, r);
                     }

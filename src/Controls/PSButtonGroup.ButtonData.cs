@@ -141,7 +141,7 @@ namespace daldenia.PSResourceLib.Controls {
 							// This sets the hint on the shared Graphics, so it remains for later
 							// drawing in the same paint.
 							g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
-							g.DrawString( text_, (Font)font_, textBrush_, res_.Bounds, sf );
+							g.DrawString( text_, font_, textBrush_, res_.Bounds, sf );
 							sf.Dispose();
 						}
 					}

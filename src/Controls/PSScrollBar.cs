@@ -509,13 +509,13 @@ namespace daldenia.PSResourceLib.Controls
 			// With the range no larger than one page the thumb fills the track, so it starts at 0.
 			if (this.Maximum - this.Minimum <= this.LargeChange) { return 0; }
 			int tSize = this.scrollAreaSize();
-			int t2 = this.valueSize();
-			if (t2 >= tSize) { return 0; }
+			int barSize = this.valueSize();
+			if (barSize >= tSize) { return 0; }
 			if (Maximum - Minimum - LargeChange < 0) { return 0; }
 			int val = Math.Min(this.Value, this.Maximum - this.LargeChange);
 			// Offset is margin plus free track times the position in the range, e.g. margin 2,
 			// track 100, thumb 20, value 5 of 0..20 with LargeChange 10 gives 2 + 80*5/10 = 42.
-			int ret = (vert_ ? valueMargin_.Top : valueMargin_.Left) + ((tSize - t2) * (val - this.Minimum) / ((this.Maximum - this.Minimum) - this.LargeChange));
+			int ret = (vert_ ? valueMargin_.Top : valueMargin_.Left) + ((tSize - barSize) * (val - this.Minimum) / ((this.Maximum - this.Minimum) - this.LargeChange));
 			return ret;
 		}
 		//スクロール時に移動する部分の長さを返す

@@ -410,7 +410,7 @@ namespace daldenia.PSResourceLib.Controls
 				// The mouse X is scaled back to unscaled units before comparing against column
 				// sizes. Each column owns the interval that follows it, so the gap after a column
 				// still hits that column.
-				int width = (int)(pos.X / SizeRatio);
+				int x = (int)(pos.X / SizeRatio);
 				int total = 0;
 				for ( int ii = 0; ii < Column.Length; ii++ ) {
 					// 最終カラム扱いの表示幅が指定されている
@@ -421,7 +421,7 @@ namespace daldenia.PSResourceLib.Controls
 					}
 
 					total += Column[ii].Size + columnInterval_;
-					if ( width < total )
+					if ( x < total )
 						return ii;
 				}
 			}

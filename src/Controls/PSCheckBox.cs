@@ -227,11 +227,11 @@ namespace daldenia.PSResourceLib.Controls {
         /// Setting the current value does nothing and raises no event. For a radio box, siblings
         /// are cleared before the event fires.
         /// </summary>
-        void setCheck( bool bl ) {
-            if ( bl != checked_ ) {
-                checked_ = bl;
+        void setCheck( bool check ) {
+            if ( check != checked_ ) {
+                checked_ = check;
                 if ( isRadioBox_ ) {
-                    if ( bl ) {
+                    if ( check ) {
                         uncheckOtherRadioBox();
                     }
                 }

@@ -71,8 +71,8 @@ namespace daldenia.PSResourceLib.Controls
                 Rectangle screenRec = Screen.FromControl(owner).WorkingArea;
                 Point pt = owner.PointToScreen(new Point(0, 0));
 
-                Rectangle rc1;
-                rc1 = new Rectangle();
+                Rectangle formRec;
+                formRec = new Rectangle();
                 
                 int upSpace = pt.Y - screenRec.Top;
                 int lowSpace = screenRec.Bottom - (pt.Y + owner.Height);
@@ -80,28 +80,28 @@ namespace daldenia.PSResourceLib.Controls
                 // either way the height is cut to the available space.
                 if (listHeight > lowSpace && upSpace > lowSpace)
                 {
-                    rc1.Height = Math.Min(listHeight, upSpace);
-                    rc1.Y = pt.Y - rc1.Height;
+                    formRec.Height = Math.Min(listHeight, upSpace);
+                    formRec.Y = pt.Y - formRec.Height;
                 }
                 else
                 {
-                    rc1.Height = Math.Min(listHeight, lowSpace);
-                    rc1.Y = pt.Y + owner.Height;
+                    formRec.Height = Math.Min(listHeight, lowSpace);
+                    formRec.Y = pt.Y + owner.Height;
                 }
-                rc1.X = pt.X;
-                rc1.Width = owner.Width;
+                formRec.X = pt.X;
+                formRec.Width = owner.Width;
                 // listOffset_ from the combo resource adjusts the final window position and size.
-                rc1 = GraphicsLib.AddMargin(rc1, owner.listOffset_);
+                formRec = GraphicsLib.AddMargin(formRec, owner.listOffset_);
                 
                 MinimumSize = new Size(0, 0);
                 FormBorderStyle = FormBorderStyle.None;
-                Bounds = rc1;
-                formBounds_ = rc1;
+                Bounds = formRec;
+                formBounds_ = formRec;
 
                 menuList_ = new PSListBox();
                 menuList_.Resource = rc;
                 menuList_.Items.AddRange(owner.Items);
-                menuList_.Bounds = new Rectangle(0, 0, rc1.Width, rc1.Height);
+                menuList_.Bounds = new Rectangle(0, 0, formRec.Width, formRec.Height);
                 menuList_.SelectionDetected += new EventHandler(menuList__SelectionDetected);
                 menuList_.Font = owner.SizedFont;
                 menuList_.Freeze(owner.SizeRatio);

@@ -262,8 +262,7 @@ namespace daldenia.PSResourceLib.Controls
         /// <param name="e">コマンド</param>
         public PSCommandResult OnPSCommand(PSCommandEventArgs e)
         {
-            PSCommands c = e.Command;
-            switch (c)
+            switch (e.Command)
             {
                 case PSCommands.Ok:
                     showList();

@@ -191,11 +191,9 @@ namespace daldenia.PSResourceLib.Controls
 
 				// カラムのテキストを描画します。
 				if ( !string.IsNullOrEmpty(paintData.Column.Text) && textBrushes_ != null ) {
-					Rectangle textRec = innerRec;
-
 					if ( owner_.Font != null ) {
 						g.DrawString(paintData.Column.Text, owner_.Font, textBrushes_[stateIdx],
-							textRec, GraphicsLib.StringFormats.MiddleCenter);
+							innerRec, GraphicsLib.StringFormats.MiddleCenter);
 					}
 				}
 

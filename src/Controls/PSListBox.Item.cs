@@ -302,8 +302,7 @@ namespace daldenia.PSResourceLib.Controls
 
             public int IndexOf(object item)
             {
-                int result = items_.IndexOf(item);
-                return result;
+                return items_.IndexOf(item);
             }
 
             public void Insert(int index, object item)
@@ -699,8 +698,7 @@ namespace daldenia.PSResourceLib.Controls
                                     if (columnItem is Image)
                                     {
                                         Image columnImg = (Image)columnItem; // 画像のままで描くと伸び縮みしてしまう。
-                                        Rectangle cimgRec = cellRec;
-                                        cimgRec = GraphicsLib.CalcFitRectangle(cimgRec, new Rectangle(0, 0, columnImg.Width, columnImg.Height));
+                                        Rectangle cimgRec = GraphicsLib.CalcFitRectangle(cellRec, new Rectangle(0, 0, columnImg.Width, columnImg.Height));
                                         g.DrawImage(columnImg, cimgRec.X, cimgRec.Y, new Rectangle(0, 0, cimgRec.Width, cimgRec.Height), GraphicsUnit.Pixel);
                                     }
                                     else if (columnItem is string)

@@ -515,8 +515,7 @@ namespace daldenia.PSResourceLib.Controls
 			int val = Math.Min(this.Value, this.Maximum - this.LargeChange);
 			// Offset is margin plus free track times the position in the range, e.g. margin 2,
 			// track 100, thumb 20, value 5 of 0..20 with LargeChange 10 gives 2 + 80*5/10 = 42.
-			int ret = (vert_ ? valueMargin_.Top : valueMargin_.Left) + ((tSize - barSize) * (val - this.Minimum) / ((this.Maximum - this.Minimum) - this.LargeChange));
-			return ret;
+			return (vert_ ? valueMargin_.Top : valueMargin_.Left) + ((tSize - barSize) * (val - this.Minimum) / ((this.Maximum - this.Minimum) - this.LargeChange));
 		}
 		//スクロール時に移動する部分の長さを返す
 		//スクロール操作部分そのものの長さ - つまみ部分の長さ

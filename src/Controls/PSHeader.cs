@@ -191,11 +191,9 @@ namespace daldenia.PSResourceLib.Controls
 
 				// カラムのテキストを描画します。
 				if ( !string.IsNullOrEmpty(paintData.Column.Text) && textBrushes_ != null ) {
-					Rectangle textRec = innerRec;
-
 					if ( owner_.Font != null ) {
 						g.DrawString(paintData.Column.Text, owner_.Font, textBrushes_[stateIdx],
-							textRec, GraphicsLib.StringFormats.MiddleCenter);
+							innerRec, GraphicsLib.StringFormats.MiddleCenter);
 					}
 				}
 
@@ -410,7 +408,7 @@ namespace daldenia.PSResourceLib.Controls
 				// The mouse X is scaled back to unscaled units before comparing against column
 				// sizes. Each column owns the interval that follows it, so the gap after a column
 				// still hits that column.
-				int width = (int)(pos.X / SizeRatio);
+				int x = (int)(pos.X / SizeRatio);
 				int total = 0;
 				for ( int ii = 0; ii < Column.Length; ii++ ) {
 					// 最終カラム扱いの表示幅が指定されている
@@ -421,7 +419,7 @@ namespace daldenia.PSResourceLib.Controls
 					}
 
 					total += Column[ii].Size + columnInterval_;
-					if ( width < total )
+					if ( x < total )
 						return ii;
 				}
 			}

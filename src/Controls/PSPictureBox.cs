@@ -149,9 +149,9 @@ namespace daldenia.PSResourceLib.Controls {
 			Image image = Image;
 			if (image != null) {
 				// 転送先の表示領域と表示位置
-				Rectangle ssrc	= default(Rectangle);
+				Rectangle destRec	= default(Rectangle);
 				// 元画像の表示領域と表示位置
-				Rectangle ddst	= new Rectangle(0, 0, image.Width, image.Height);
+				Rectangle srcRec	= new Rectangle(0, 0, image.Width, image.Height);
 
 				InterpolationMode old = g.InterpolationMode;
 				// Native size is used only when the image is strictly smaller in both width and
@@ -159,7 +159,7 @@ namespace daldenia.PSResourceLib.Controls {
 				if (!StretchSmallImage &&
 					image.Width < rec.Width && image.Height < rec.Height) {
 					// 拡大しない設定
-					ssrc.Size = image.Size;
+					destRec.Size = image.Size;
 					g.InterpolationMode = InterpolationMode.High;
 				}
 				else {
@@ -168,16 +168,16 @@ namespace daldenia.PSResourceLib.Controls {
 					double	yRatio = (double)rec.Height / image.Height;
 					if (xRatio < yRatio) {
 						// 横のほうが伸縮比率が小さい
-						ssrc.Width	= rec.Width;
+						destRec.Width	= rec.Width;
 						// The smaller ratio wins so the whole image fits. Example: rec 200x100,
 						// image 400x100 gives xRatio 0.5 and yRatio 1.0, so the target is 200x50
 						// (200*100/400), centered at Y = (100-50)/2 = 25.
-						ssrc.Height	= rec.Width * image.Height / image.Width;
+						destRec.Height	= rec.Width * image.Height / image.Width;
 					}
 					else {
 						// 縦のほうが伸縮比率が小さい
-						ssrc.Width	= rec.Height  * image.Width / image.Height;
-						ssrc.Height	= rec.Height;
+						destRec.Width	= rec.Height  * image.Width / image.Height;
+						destRec.Height	= rec.Height;
 					}
 					// Scaling uses low-quality interpolation; only the unscaled case asks for high
 					// quality.
@@ -185,12 +185,12 @@ namespace daldenia.PSResourceLib.Controls {
 				}
 
 				// アスペクト比を維持したまま中央に配置する
-				ssrc.X	= (rec.Width - ssrc.Width) / 2;
+				destRec.X	= (rec.Width - destRec.Width) / 2;
 				// Integer division puts the odd pixel of leftover space on the right or bottom.
-				ssrc.Y	= (rec.Height - ssrc.Height) / 2;
+				destRec.Y	= (rec.Height - destRec.Height) / 2;
 
 				// 指定された領域だけ描画する
-				g.DrawImage(image, ssrc, ddst, GraphicsUnit.Pixel);
+				g.DrawImage(image, destRec, srcRec, GraphicsUnit.Pixel);
 				// Restored because the Graphics is shared with the rest of the paint pass.
 				g.InterpolationMode = old;
 			}

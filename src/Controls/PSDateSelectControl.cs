@@ -761,7 +761,7 @@ namespace daldenia.PSResourceLib.Controls
 				if (buttonState_ != ButtonState.DownPress &&
 				    buttonState_ != ButtonState.UpPress)
 				{
-					ButtonState newState = buttonState_;
+					ButtonState oldState = buttonState_;
 					if (buttonState_ != ButtonState.UpPress && upRec_.Contains (p))
 					{
 						buttonState_ = ButtonState.UpHilite;
@@ -774,7 +774,7 @@ namespace daldenia.PSResourceLib.Controls
 					{
 						buttonState_ = ButtonState.None;
 					}
-					if (newState != buttonState_)
+					if (oldState != buttonState_)
 					{
 						Refresh();
 					}

@@ -104,9 +104,8 @@ namespace daldenia.PSResourceLib.Controls
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			base.OnMouseMove(e);
-			int prevHiliteIndex = getPosTab(e.Location);
-			int newHiliteIndex = prevHiliteIndex;
-			if (prevHiliteIndex != -1 && hiliteIndex_ != newHiliteIndex)
+			int newHiliteIndex = getPosTab(e.Location);
+			if (newHiliteIndex != -1 && hiliteIndex_ != newHiliteIndex)
 			{
 				hiliteIndex_ = newHiliteIndex;
 				Invalidate();

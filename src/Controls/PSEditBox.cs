@@ -87,7 +87,6 @@ namespace daldenia.PSResourceLib.Controls {
 		#region receiver
 		// 編集中ならコマンドを無視
 		public PSCommandResult OnPSCommand(PSCommandEventArgs e) {
-			var cmd = e.Command;
 			if (editMode_) return PSCommandResult.doIgnoreAll;
 			return PSCommandResult.doNothing;
 		}

@@ -696,7 +696,6 @@ namespace daldenia.PSResourceLib.Controls
       var rec = new Rectangle(Point.Empty, BaseBounds.Size);
       var backRec = rec;
       backRec = GraphicsLib.AddMargin(backRec, boxMargin_);
-      var valueRec = GraphicsLib.AddMargin(backRec, innerMargin_);
 
       upRec_.Size = upButtonImgs_[0].Rect.Size;
       downRec_.Size = downButtonImgs_[0].Rect.Size;

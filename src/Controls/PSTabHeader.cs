@@ -44,7 +44,7 @@ namespace daldenia.PSResourceLib.Controls
 
 			underline_ = rc.GetImage("underline");
 
-			textFont_ = (Font)rc.Props.GetFont("textFont");
+			textFont_ = rc.Props.GetFont("textFont");
 			textBrush_ = rc.Props.GetBrushArray(new string[] { "textBrush_nrm", "textBrush_sel" });
 
 			leftOffset_ = rc.Props.GetInt("leftOffset");

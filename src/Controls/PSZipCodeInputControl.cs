@@ -107,7 +107,7 @@ namespace daldenia.PSResourceLib.Controls
 				foreach(int i in zipCode_) {
 					// Each digit becomes its character, so the result is always seven characters
 					// long.
-					val += (char)((int)'0' + i);
+					val += (char)('0' + i);
 				}
 				return val;
 			}
@@ -446,7 +446,7 @@ namespace daldenia.PSResourceLib.Controls
 
 			// 数値描画
 			for(int i = 0; i < zipCode_.Length; i++) {
-				string str = ((char)((int)'0' + zipCode_[i])).ToString();
+				string str = ((char)('0' + zipCode_[i])).ToString();
 				this.drawElementText(g, str, numberBounds_[i], i);
 			}
 			// ハイフン描画

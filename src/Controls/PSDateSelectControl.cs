@@ -836,7 +836,7 @@ namespace daldenia.PSResourceLib.Controls
 			Refresh();
 		}
 		// [+]leaveEditMode
-		private void leaveEditMode(bool detect)
+		private void leaveEditMode(bool commit)
 		{
 			Capture = false;
 			notifyTooltip_.Hide(this);
@@ -844,7 +844,7 @@ namespace daldenia.PSResourceLib.Controls
 			if (editMode_)
 			{
 				editMode_ = false;
-				if (!detect)
+				if (!commit)
 				{
 					// Cancelling restores the saved date and does not raise DateTimeChanged.
 					curDate_ = oldDate_; // 編集モード開始時の日付へ戻す

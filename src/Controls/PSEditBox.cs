@@ -151,11 +151,11 @@ namespace daldenia.PSResourceLib.Controls {
 				}
 			}
 		}
-		void leaveEditMode(bool detect) {
+		void leaveEditMode(bool commit) {
 			// 一度だけ通るようにする
 			if (editMode_) {
 				editMode_ = false;
-				if (detect) Text = editBox.Text;
+				if (commit) Text = editBox.Text;
 				editBox.Capture = false;
 				editBox.Visible = false;
 				ImeControl.ShowImeWindow(Handle, false);

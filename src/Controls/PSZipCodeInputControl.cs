@@ -368,14 +368,14 @@ namespace daldenia.PSResourceLib.Controls
 			this.Refresh();
 		}
 
-		private void leaveEditMode(bool detect)
+		private void leaveEditMode(bool commit)
 		{
 			// Capture is released even when not editing.
 			this.Capture = false;
 
 			if(editMode_) {
 				editMode_ = false;
-				if(detect == false) {
+				if(commit == false) {
 					// A cancel restores the snapshot, so nothing changes and no event is raised.
 					zipCode_ = (int[])oldZipCode_.Clone();
 				} else {

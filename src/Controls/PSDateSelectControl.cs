@@ -177,7 +177,7 @@ namespace daldenia.PSResourceLib.Controls
 					{
 						if (curEditElement_ == EditElement.Minute)
 						{
-							if (detectInputMode())
+							if (commitNumInput())
 							{
 								leaveEditMode(true);
 							}
@@ -187,7 +187,7 @@ namespace daldenia.PSResourceLib.Controls
 							// On Enter in a field other than minutes, the typed value is committed
 							// and the cursor moves to the next field without leaving edit mode.
 							// Only a minute entry commits the whole edit.
-							if (detectInputMode_())
+							if (applyInputNum())
 							{
 								selectNextElement();
 							}
@@ -195,7 +195,7 @@ namespace daldenia.PSResourceLib.Controls
 					}
 					else
 					{
-						if (detectInputMode())
+						if (commitNumInput())
 						{
 							leaveEditMode(true);
 						}
@@ -228,7 +228,7 @@ namespace daldenia.PSResourceLib.Controls
 				{
 					// While digits are pending, they must validate before navigation or stepping.
 					// If validation fails, the key is consumed and nothing moves.
-					if (!numInputMode_ || detectInputMode())
+					if (!numInputMode_ || commitNumInput())
 					{
 						selectPrevElement();
 					}
@@ -238,7 +238,7 @@ namespace daldenia.PSResourceLib.Controls
 				    ((numInputMode_ &&
 						((key == Keys.Decimal) || (key == Keys.Separator)))))
 				{
-					if (!numInputMode_ || detectInputMode())
+					if (!numInputMode_ || commitNumInput())
 					{
 						selectNextElement();
 					}
@@ -247,7 +247,7 @@ namespace daldenia.PSResourceLib.Controls
 				if (key == Keys.Up || 
 				   (key == Keys.Add))
 				{
-					if (!numInputMode_ || detectInputMode())
+					if (!numInputMode_ || commitNumInput())
 					{
 						addTime (1);
 					}
@@ -256,7 +256,7 @@ namespace daldenia.PSResourceLib.Controls
 				if (key == Keys.Down ||
 				   (key == Keys.Subtract))
 				{
-					if (!numInputMode_ || detectInputMode())
+					if (!numInputMode_ || commitNumInput())
 					{
 						addTime(-1);
 					}
@@ -325,12 +325,12 @@ namespace daldenia.PSResourceLib.Controls
 			}
 			return false;
 		}
-		// [+]detectInputMode
-		private bool detectInputMode ()
+		// [+]commitNumInput
+		private bool commitNumInput ()
 		{
 			if (numInputMode_)
 			{
-				if (!detectInputMode_())
+				if (!applyInputNum())
 				{
 					return false;
 				}
@@ -338,7 +338,7 @@ namespace daldenia.PSResourceLib.Controls
 			notifyTooltip_.Hide (this);
 			return true;
 		}
-		private bool detectInputMode_()
+		private bool applyInputNum()
 		{
 			try
 			{
@@ -611,7 +611,7 @@ namespace daldenia.PSResourceLib.Controls
 					{
 						if (curEditElement_ != el)
 						{
-							if (detectInputMode())
+							if (commitNumInput())
 							{
 								if (isDateElement (el))
 								{
@@ -855,7 +855,7 @@ namespace daldenia.PSResourceLib.Controls
 					// those digits fail validation or the date is unchanged.
 					if (numInputMode_)
 					{
-						detectInputMode();
+						commitNumInput();
 					}
 					if (DateTimeChanged != null)
 					{

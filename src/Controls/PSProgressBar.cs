@@ -148,15 +148,15 @@ namespace daldenia.PSResourceLib.Controls
       if (Maximum > Minimum)
       {
         var valueRec = GraphicsLib.AddMargin(rec, valueMargin_);
-        var recZ = valueRec;
+        var filledRec = valueRec;
         // Width is scaled by the fraction done; width 200, Min 0, Max 100, Value 25 gives 50.
         // The product is taken in long so that large ranges do not overflow.
-        recZ.Width = (int)((long)recZ.Width * (Value - Minimum) / (Maximum - Minimum));
-        if (recZ.Width > 0)
+        filledRec.Width = (int)((long)filledRec.Width * (Value - Minimum) / (Maximum - Minimum));
+        if (filledRec.Width > 0)
         {
           // The full value image is drawn but clipped to the filled part, so it is revealed rather
           // than stretched.
-          using (new GraphicsLib.ClipRegionHolder(g, recZ))
+          using (new GraphicsLib.ClipRegionHolder(g, filledRec))
           {
             GraphicsLib.DrawImage(g, valueRec, valueImage_);
           }

@@ -171,8 +171,8 @@ namespace daldenia.PSResourceLib.Controls
             if (Maximum > Minimum)
             {
                 Rectangle baseRect = this.BaseBounds;
-                int wb = (baseRect.Width - sliderMargin_.Horizontal) / (this.Maximum - this.Minimum);
-                return Minimum + ((this.Maximum - this.Minimum) * (x - sliderMargin_.Left + wb / 2)) / (baseRect.Width - sliderMargin_.Horizontal);
+                int stepWidth = (baseRect.Width - sliderMargin_.Horizontal) / (this.Maximum - this.Minimum);
+                return Minimum + ((this.Maximum - this.Minimum) * (x - sliderMargin_.Left + stepWidth / 2)) / (baseRect.Width - sliderMargin_.Horizontal);
             }
             return Minimum;
         }

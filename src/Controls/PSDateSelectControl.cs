@@ -272,16 +272,16 @@ namespace daldenia.PSResourceLib.Controls
 				}
 				// Key codes 48–57 are the main-row digits and 96–105 are the numeric-keypad
 				// digits; both map to 0–9.
-				if (48 <= (int)key && (int)key <= 57)
+				if (Keys.D0 <= key && key <= Keys.D9)
 				{
-					if (processNumInput((int)key - 48))
+					if (processNumInput(key - Keys.D0))
 					{
 						return true;
 					}
 				}
-				else if (96 <= (int)key && (int)key <= 105)
+				else if (Keys.NumPad0 <= key && key <= Keys.NumPad9)
 				{
-					if (processNumInput((int)key - 96))
+					if (processNumInput(key - Keys.NumPad0))
 					{
 						return true;
 					}

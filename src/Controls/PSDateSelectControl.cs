@@ -177,7 +177,7 @@ namespace daldenia.PSResourceLib.Controls
 					{
 						if (curEditElement_ == EditElement.Minute)
 						{
-							if (detectInputMode())
+							if (commitNumInput())
 							{
 								leaveEditMode(true);
 							}
@@ -187,7 +187,7 @@ namespace daldenia.PSResourceLib.Controls
 							// On Enter in a field other than minutes, the typed value is committed
 							// and the cursor moves to the next field without leaving edit mode.
 							// Only a minute entry commits the whole edit.
-							if (detectInputMode_())
+							if (applyInputNum())
 							{
 								selectNextElement();
 							}
@@ -195,7 +195,7 @@ namespace daldenia.PSResourceLib.Controls
 					}
 					else
 					{
-						if (detectInputMode())
+						if (commitNumInput())
 						{
 							leaveEditMode(true);
 						}
@@ -228,7 +228,7 @@ namespace daldenia.PSResourceLib.Controls
 				{
 					// While digits are pending, they must validate before navigation or stepping.
 					// If validation fails, the key is consumed and nothing moves.
-					if (!numInputMode_ || detectInputMode())
+					if (!numInputMode_ || commitNumInput())
 					{
 						selectPrevElement();
 					}
@@ -238,7 +238,7 @@ namespace daldenia.PSResourceLib.Controls
 				    ((numInputMode_ &&
 						((key == Keys.Decimal) || (key == Keys.Separator)))))
 				{
-					if (!numInputMode_ || detectInputMode())
+					if (!numInputMode_ || commitNumInput())
 					{
 						selectNextElement();
 					}
@@ -247,7 +247,7 @@ namespace daldenia.PSResourceLib.Controls
 				if (key == Keys.Up || 
 				   (key == Keys.Add))
 				{
-					if (!numInputMode_ || detectInputMode())
+					if (!numInputMode_ || commitNumInput())
 					{
 						addTime (1);
 					}
@@ -256,7 +256,7 @@ namespace daldenia.PSResourceLib.Controls
 				if (key == Keys.Down ||
 				   (key == Keys.Subtract))
 				{
-					if (!numInputMode_ || detectInputMode())
+					if (!numInputMode_ || commitNumInput())
 					{
 						addTime(-1);
 					}
@@ -272,16 +272,16 @@ namespace daldenia.PSResourceLib.Controls
 				}
 				// Key codes 48–57 are the main-row digits and 96–105 are the numeric-keypad
 				// digits; both map to 0–9.
-				if (48 <= (int)key && (int)key <= 57)
+				if (Keys.D0 <= key && key <= Keys.D9)
 				{
-					if (processNumInput((int)key - 48))
+					if (processNumInput(key - Keys.D0))
 					{
 						return true;
 					}
 				}
-				else if (96 <= (int)key && (int)key <= 105)
+				else if (Keys.NumPad0 <= key && key <= Keys.NumPad9)
 				{
-					if (processNumInput((int)key - 96))
+					if (processNumInput(key - Keys.NumPad0))
 					{
 						return true;
 					}
@@ -325,12 +325,12 @@ namespace daldenia.PSResourceLib.Controls
 			}
 			return false;
 		}
-		// [+]detectInputMode
-		private bool detectInputMode ()
+		// [+]commitNumInput
+		private bool commitNumInput ()
 		{
 			if (numInputMode_)
 			{
-				if (!detectInputMode_())
+				if (!applyInputNum())
 				{
 					return false;
 				}
@@ -338,7 +338,7 @@ namespace daldenia.PSResourceLib.Controls
 			notifyTooltip_.Hide (this);
 			return true;
 		}
-		private bool detectInputMode_()
+		private bool applyInputNum()
 		{
 			try
 			{
@@ -611,7 +611,7 @@ namespace daldenia.PSResourceLib.Controls
 					{
 						if (curEditElement_ != el)
 						{
-							if (detectInputMode())
+							if (commitNumInput())
 							{
 								if (isDateElement (el))
 								{
@@ -761,7 +761,7 @@ namespace daldenia.PSResourceLib.Controls
 				if (buttonState_ != ButtonState.DownPress &&
 				    buttonState_ != ButtonState.UpPress)
 				{
-					ButtonState newState = buttonState_;
+					ButtonState oldState = buttonState_;
 					if (buttonState_ != ButtonState.UpPress && upRec_.Contains (p))
 					{
 						buttonState_ = ButtonState.UpHilite;
@@ -774,7 +774,7 @@ namespace daldenia.PSResourceLib.Controls
 					{
 						buttonState_ = ButtonState.None;
 					}
-					if (newState != buttonState_)
+					if (oldState != buttonState_)
 					{
 						Refresh();
 					}
@@ -836,7 +836,7 @@ namespace daldenia.PSResourceLib.Controls
 			Refresh();
 		}
 		// [+]leaveEditMode
-		private void leaveEditMode(bool detect)
+		private void leaveEditMode(bool commit)
 		{
 			Capture = false;
 			notifyTooltip_.Hide(this);
@@ -844,7 +844,7 @@ namespace daldenia.PSResourceLib.Controls
 			if (editMode_)
 			{
 				editMode_ = false;
-				if (!detect)
+				if (!commit)
 				{
 					// Cancelling restores the saved date and does not raise DateTimeChanged.
 					curDate_ = oldDate_; // 編集モード開始時の日付へ戻す
@@ -855,7 +855,7 @@ namespace daldenia.PSResourceLib.Controls
 					// those digits fail validation or the date is unchanged.
 					if (numInputMode_)
 					{
-						detectInputMode();
+						commitNumInput();
 					}
 					if (DateTimeChanged != null)
 					{

@@ -87,7 +87,6 @@ namespace daldenia.PSResourceLib.Controls {
 		#region receiver
 		// 編集中ならコマンドを無視
 		public PSCommandResult OnPSCommand(PSCommandEventArgs e) {
-			var cmd = e.Command;
 			if (editMode_) return PSCommandResult.doIgnoreAll;
 			return PSCommandResult.doNothing;
 		}
@@ -152,11 +151,11 @@ namespace daldenia.PSResourceLib.Controls {
 				}
 			}
 		}
-		void leaveEditMode(bool detect) {
+		void leaveEditMode(bool commit) {
 			// 一度だけ通るようにする
 			if (editMode_) {
 				editMode_ = false;
-				if (detect) Text = editBox.Text;
+				if (commit) Text = editBox.Text;
 				editBox.Capture = false;
 				editBox.Visible = false;
 				ImeControl.ShowImeWindow(Handle, false);

@@ -107,7 +107,7 @@ namespace daldenia.PSResourceLib.Controls
 				foreach(int i in zipCode_) {
 					// Each digit becomes its character, so the result is always seven characters
 					// long.
-					val += (char)((int)'0' + i);
+					val += (char)('0' + i);
 				}
 				return val;
 			}
@@ -368,14 +368,14 @@ namespace daldenia.PSResourceLib.Controls
 			this.Refresh();
 		}
 
-		private void leaveEditMode(bool detect)
+		private void leaveEditMode(bool commit)
 		{
 			// Capture is released even when not editing.
 			this.Capture = false;
 
 			if(editMode_) {
 				editMode_ = false;
-				if(detect == false) {
+				if(commit == false) {
 					// A cancel restores the snapshot, so nothing changes and no event is raised.
 					zipCode_ = (int[])oldZipCode_.Clone();
 				} else {
@@ -446,7 +446,7 @@ namespace daldenia.PSResourceLib.Controls
 
 			// 数値描画
 			for(int i = 0; i < zipCode_.Length; i++) {
-				string str = ((char)((int)'0' + zipCode_[i])).ToString();
+				string str = ((char)('0' + zipCode_[i])).ToString();
 				this.drawElementText(g, str, numberBounds_[i], i);
 			}
 			// ハイフン描画

@@ -44,7 +44,7 @@ namespace daldenia.PSResourceLib.Controls
 
 			underline_ = rc.GetImage("underline");
 
-			textFont_ = (Font)rc.Props.GetFont("textFont");
+			textFont_ = rc.Props.GetFont("textFont");
 			textBrush_ = rc.Props.GetBrushArray(new string[] { "textBrush_nrm", "textBrush_sel" });
 
 			leftOffset_ = rc.Props.GetInt("leftOffset");
@@ -104,9 +104,8 @@ namespace daldenia.PSResourceLib.Controls
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			base.OnMouseMove(e);
-			int prevHiliteIndex = getPosTab(e.Location);
-			int newHiliteIndex = prevHiliteIndex;
-			if (prevHiliteIndex != -1 && hiliteIndex_ != newHiliteIndex)
+			int newHiliteIndex = getPosTab(e.Location);
+			if (newHiliteIndex != -1 && hiliteIndex_ != newHiliteIndex)
 			{
 				hiliteIndex_ = newHiliteIndex;
 				Invalidate();

@@ -188,8 +188,8 @@ namespace daldenia.PSResourceLib
             // 壁紙の位置を調節する
             Rectangle srec = new Rectangle();
             Rectangle drec = new Rectangle(0, 0, sz.Width, sz.Height);
-            float wx = (float)sz.Width / (float)bkgndImg.Width;
-            float wy = (float)sz.Height / (float)bkgndImg.Height;
+            float wx = (float)sz.Width / bkgndImg.Width;
+            float wy = (float)sz.Height / bkgndImg.Height;
             // The image is cropped to the target's aspect ratio around its centre and then
             // stretched, so it fills the whole area without distortion. For example, a 1000×1000
             // image drawn at 200×100 gives wx 0.2 and wy 0.1, so rows 250..750 are used.
@@ -242,8 +242,8 @@ namespace daldenia.PSResourceLib
                 // 壁紙の位置を調節する
                 Rectangle srec = new Rectangle();
                 Rectangle drec = new Rectangle(0, 0, sz.Width, sz.Height);
-                float wx = (float)sz.Width / (float)bkgndImg.Width;
-                float wy = (float)sz.Height / (float)bkgndImg.Height;
+                float wx = (float)sz.Width / bkgndImg.Width;
+                float wy = (float)sz.Height / bkgndImg.Height;
                 if (wx > wy)
                 {
                     srec.Width = bkgndImg.Width;
